@@ -1,0 +1,17 @@
+global using System;
+global using System.Collections.Generic;
+global using System.Linq;
+global using System.Net.Http;
+global using System.Net.Http.Json;
+global using System.Threading.Tasks;
+global using Microsoft.AspNetCore.Components;
+global using Microsoft.AspNetCore.Components.Forms;
+global using Microsoft.AspNetCore.Components.Web;
+global using Microsoft.JSInterop;
+global using Radzen;
+global using Radzen.Blazor;
+global using MelnoLia.Core;
+global using MelnoLia.Core.Data;
+global using MelnoLia.Core.Models;
+global using MelnoLia.AMS.Interfaces;
+global using MelnoLia.AMS.Models;
