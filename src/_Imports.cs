@@ -10,8 +10,5 @@ global using Microsoft.AspNetCore.Components.Web;
 global using Microsoft.JSInterop;
 global using Radzen;
 global using Radzen.Blazor;
-global using MelnoLia.Core;
-global using MelnoLia.Core.Data;
-global using MelnoLia.Core.Models;
 global using MelnoLia.AMS.Interfaces;
 global using MelnoLia.AMS.Models;

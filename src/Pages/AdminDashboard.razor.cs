@@ -344,13 +344,13 @@ public class AdminDashboard : ComponentBase
     /// </summary>
     private const string QuickActionsMarkup =
         "<div class=\"panel panel-actions\"><div class=\"panel-header\"><h2><span class=\"material-icons\">bolt</span> Quick Actions</h2></div>\r\n" +
-        "                <div class=\"panel-body actions-grid\"><a href=\"/commerce/admin/products/new\" class=\"action-card\"><span class=\"material-icons\">add_box</span>\r\n" +
+        "                <div class=\"panel-body actions-grid\"><a href=\"/commerce/admin/products/create\" class=\"action-card\"><span class=\"material-icons\">add_box</span>\r\n" +
         "                        <span>Add Product</span></a>\r\n" +
         "                    <a href=\"/commerce/admin/orders\" class=\"action-card\"><span class=\"material-icons\">local_shipping</span>\r\n" +
         "                        <span>Process Orders</span></a>\r\n" +
         "                    <a href=\"/commerce/admin/inventory\" class=\"action-card\"><span class=\"material-icons\">inventory_2</span>\r\n" +
         "                        <span>Update Stock</span></a>\r\n" +
-        "                    <a href=\"/commerce/admin/discounts/new\" class=\"action-card\"><span class=\"material-icons\">sell</span>\r\n" +
+        "                    <a href=\"/commerce/admin/discounts/00000000-0000-0000-0000-000000000000\" class=\"action-card\"><span class=\"material-icons\">sell</span>\r\n" +
         "                        <span>Create Discount</span></a>\r\n" +
         "                    <a href=\"/commerce/admin/reconciliation\" class=\"action-card\"><span class=\"material-icons\">account_balance</span>\r\n" +
         "                        <span>Reconcile Bank</span></a>\r\n" +
@@ -554,7 +554,9 @@ public class AdminDashboard : ComponentBase
             {
                 var summary = await http.GetFromJsonAsync<ReconciliationSummary>("/api/bankreconciliation/summary");
                 // The lifted comparison is false for a null summary. So the transaction list is
-                // fetched only when the summary exists and reports at least one unmatched item.
+                // fetched only when the summary exists and reports at least one unmatched item;
+                // otherwise the list is emptied so no earlier payments stay on screen.
+                _unmatchedPayments = new List<UnmatchedPayment>();
                 if (summary?.UnmatchedCount > 0)
                 {
                     // A second request is made only after the count check. Neither request's
@@ -621,6 +623,7 @@ public class AdminDashboard : ComponentBase
     {
         public string Description { get; set; } = "";
         public decimal Amount { get; set; }
+        [System.Text.Json.Serialization.JsonPropertyName("transactionDate")]
         public DateTime Date { get; set; }
     }
     

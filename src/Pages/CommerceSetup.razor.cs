@@ -114,7 +114,7 @@ namespace MelnoLia.Commerce.Admin.Pages
         private void Cancel()
         {
             // The in-app navigation keeps the current app state because nothing was saved.
-            Navigation.NavigateTo("/admin/commerce", forceLoad: false);
+            Navigation.NavigateTo("/commerce/admin", forceLoad: false);
         }
 
         private string GetLocalReturnUrl()
@@ -126,7 +126,7 @@ namespace MelnoLia.Commerce.Admin.Pages
                 return target.AbsoluteUri;
             }
 
-            return "/admin/commerce";
+            return "/commerce/admin";
         }
     }
 }
