@@ -11,7 +11,13 @@ var app = builder.Build();
 app.MapGet("/api/health", () => Results.Ok(new { status = "ok" }));
 app.MapAnalyticsEndpoints();
 
-// Each area maps its own endpoints here.
+app.MapCatalogEndpoints();
+app.MapSalesEndpoints();
+app.MapLocalSettingsEndpoints();
+app.MapPaymentsEndpoints();
+app.MapMarketingEndpoints();
+app.MapEngagementEndpoints();
+app.MapProcurementEndpoints();
 
 app.Run();
 
