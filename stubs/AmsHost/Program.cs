@@ -9,6 +9,8 @@ using Microsoft.AspNetCore.Authentication;
 using Radzen;
 
 var builder = WebApplication.CreateBuilder(args);
+// Serves the module's and Radzen's static files from the build output in any environment.
+builder.WebHost.UseStaticWebAssets();
 
 builder.Services.AddRazorComponents().AddInteractiveServerComponents();
 builder.Services.AddRadzenComponents();
