@@ -1,5 +1,6 @@
 // Stand-in for the host program: it registers what the module's pages inject, signs in one user,
 // loads the module, and serves its pages, menu and home-page widgets.
+using System.Globalization;
 using AmsHost;
 using AmsHost.Components;
 using MelnoLia.AMS.Models;
@@ -11,6 +12,8 @@ using Radzen;
 var builder = WebApplication.CreateBuilder(args);
 // Serves the module's and Radzen's static files from the build output in any environment.
 builder.WebHost.UseStaticWebAssets();
+// The module's pages format money in the current culture; the store's is British by default.
+CultureInfo.DefaultThreadCurrentCulture = CultureInfo.DefaultThreadCurrentUICulture = new CultureInfo(builder.Configuration["Culture"] ?? "en-GB");
 
 builder.Services.AddRazorComponents().AddInteractiveServerComponents();
 builder.Services.AddRadzenComponents();
