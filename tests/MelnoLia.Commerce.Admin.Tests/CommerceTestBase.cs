@@ -26,6 +26,8 @@ public abstract class CommerceTestBase : BunitContext
         Server = new WebApplicationFactory<Program>().WithWebHostBuilder(b => b.UseSetting("SeedFile", ""));
         var handlerServer = Server.Server;
 
+        // Loads go over HTTP to the in-process server; the first ones in a run take a while.
+        DefaultWaitTimeout = TimeSpan.FromSeconds(10);
         JSInterop.Mode = JSRuntimeMode.Loose;
         Services.AddRadzenComponents();
         Services.ConfigureHttpClientDefaults(b => b.ConfigurePrimaryHttpMessageHandler(() => handlerServer.CreateHandler()));
