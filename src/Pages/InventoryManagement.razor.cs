@@ -30,6 +30,8 @@ public partial class InventoryManagement
     private List<InventoryItem>? filteredInventory;
     private string stockFilter = "all";
 
+    [SupplyParameterFromQuery(Name = "filter")] public string? FilterQuery { get; set; }
+
     // Computed properties for summary cards
     private int totalInStock => inventory?.Count(i => i.StockQuantity > 0) ?? 0;
     private int lowStockCount => inventory?.Count(i => i.IsLowStock) ?? 0;
@@ -38,6 +40,7 @@ public partial class InventoryManagement
 
     protected override async Task OnInitializedAsync()
     {
+        if (!string.IsNullOrEmpty(FilterQuery)) stockFilter = FilterQuery;
         await LoadInventory();
     }
 
@@ -88,8 +91,9 @@ public partial class InventoryManagement
 
     private async Task AdjustStock(InventoryItem item, bool isAddition)
     {
-        // Each click moves stock by exactly one unit in either direction.
-        var adjustment = isAddition ? 1 : -1;
+        // The dialog asks for the quantity and closes with it signed; Cancel (0) or closing it (null) sends nothing.
+        var result = await DialogService.OpenAsync<MelnoLia.Commerce.Admin.Components.StockAdjustmentDialog>(isAddition ? "Add Stock" : "Remove Stock", new Dictionary<string, object?> { ["ProductName"] = item.ProductName, ["CurrentStock"] = item.StockQuantity, ["IsAddition"] = isAddition });
+        if (result is not int adjustment || adjustment == 0) return;
 
         var success = await ApiClient.AdjustStockAsync(
             item.ProductId,
@@ -102,7 +106,7 @@ public partial class InventoryManagement
             {
                 Severity = NotificationSeverity.Success,
                 Summary = "Success",
-                Detail = $"Stock {(isAddition ? "increased" : "decreased")} by 1",
+                Detail = $"Stock {(isAddition ? "increased" : "decreased")} by {Math.Abs(adjustment)}",
                 Duration = 3000
             });
 
