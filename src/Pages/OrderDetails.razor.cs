@@ -66,7 +66,7 @@ public partial class OrderDetails
         {
             // order.Status already holds the value the dropdown wrote into it, so it is sent as it
             // stands.
-            var success = await ApiClient.UpdateOrderStatusAsync(order.Id, order.Status, null);
+            var success = await ApiClient.UpdateOrderStatusAsync(order.Id, order.Status, order.TrackingNumber);
             
             if (success)
             {

@@ -23,6 +23,8 @@ namespace MelnoLia.Commerce.Admin.Pages
         [Inject] private NotificationService NotificationService { get; set; } = default!;
         [Inject] private CommerceApiClient ApiClient { get; set; } = default!;
 
+        [SupplyParameterFromQuery(Name = "status")] public string? StatusQuery { get; set; }
+
         private bool loading = true;
         private List<Order>? orders;
         private string? statusFilter;
@@ -702,6 +704,7 @@ namespace MelnoLia.Commerce.Admin.Pages
 
         protected override async Task OnInitializedAsync()
         {
+            statusFilter = string.IsNullOrEmpty(StatusQuery) ? null : StatusQuery.ToLowerInvariant();
             await LoadOrders();
         }
 
