@@ -1334,11 +1334,23 @@ public class BankReconciliation : ComponentBase
     }
 
     /// <summary>
-    /// Only closes the dialog and reloads the data; nothing from _importPreview or _importFile is
-    /// sent anywhere here.
+    /// Posts the previewed rows with the chosen account and date format; the local API adds them
+    /// as unmatched transactions. Then closes the dialog and reloads the data.
     /// </summary>
     private async Task ImportTransactions()
     {
+        try
+        {
+            using var http = HttpClientFactory.CreateClient("LocalApi");
+            await http.PostAsJsonAsync("/api/bankreconciliation/import", new
+            {
+                AccountId = _importAccountId,
+                DateFormat = _importDateFormat,
+                Rows = _importPreview
+            });
+        }
+        catch { }
+
         _showImportDialog = false;
         await LoadDataAsync();
     }
@@ -1359,18 +1371,15 @@ public class BankReconciliation : ComponentBase
     }
 
     /// <summary>
-    /// Changes only the in-memory _accounts list; nothing is posted, so the next LoadDataAsync
-    /// replaces the list with the server's accounts. Setting IsDefault here does not clear the flag
-    /// on other accounts, so several cards can show the Default badge.
+    /// Posts a new account to the local API, which assigns its Id and, for a new default, clears
+    /// the flag on the other accounts; the reload then shows the server's list.
     /// </summary>
     private async Task SaveAccount()
     {
         if (_editingAccount == null)
         {
-            // A new account gets a client-made GUID string as its Id, because the form model
-            // starts with Id set to "".
-            _accountForm.Id = Guid.NewGuid().ToString();
-            _accounts.Add(_accountForm);
+            using var http = HttpClientFactory.CreateClient("LocalApi");
+            await http.PostAsJsonAsync("/api/bankreconciliation/accounts", _accountForm);
         }
         else
         {
@@ -1386,9 +1395,7 @@ public class BankReconciliation : ComponentBase
         }
 
         _showAccountDialog = false;
-        // This makes the method async with nothing to await, so it fits the EventCallback Task
-        // signature.
-        await Task.CompletedTask;
+        await LoadDataAsync();
     }
 
     /// <summary>
