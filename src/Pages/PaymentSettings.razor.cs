@@ -221,9 +221,9 @@ public partial class PaymentSettings : ComponentBase {
                 if (config.TryGetValue("WebhookSecret", out var webhookSecret))
                     _configModel.WebhookSecret = webhookSecret?.ToString() ?? "";
                 if (config.TryGetValue("EnableEscrow", out var enableEscrow))
-                    _configModel.EnableEscrow = Convert.ToBoolean(enableEscrow);
+                    _configModel.EnableEscrow = bool.TryParse(enableEscrow?.ToString(), out var ee) && ee;
                 if (config.TryGetValue("EscrowPeriodDays", out var escrowDays))
-                    _configModel.EscrowPeriodDays = Convert.ToInt32(escrowDays);
+                    _configModel.EscrowPeriodDays = int.TryParse(escrowDays?.ToString(), out var ed) ? ed : 14;
                 break;
         }
     }
