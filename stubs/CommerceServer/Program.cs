@@ -16,6 +16,7 @@ app.MapSalesEndpoints();
 app.MapLocalSettingsEndpoints();
 app.MapPaymentsEndpoints();
 app.MapMarketingEndpoints();
+app.MapCampaignEndpoints();
 app.MapEngagementEndpoints();
 app.MapProcurementEndpoints();
 
