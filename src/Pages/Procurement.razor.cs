@@ -1529,13 +1529,14 @@ public class Procurement : ComponentBase
 
     /// <summary>
     /// Status is taken from the server's reply, not from newStatus. A null reply changes nothing
-    /// and shows no message. Exceptions go to the banner and are not rethrown.
+    /// and shows no message. Exceptions go to the banner and are not rethrown. The order's items go
+    /// with the status, so the server keeps the quantities that ConfirmReceiving has raised.
     /// </summary>
     private async Task UpdatePOStatus(PurchaseOrder po, string newStatus)
     {
         try
         {
-            var result = await ApiClient.UpdatePurchaseOrderStatusAsync(po.Id, newStatus);
+            var result = await ApiClient.UpdatePurchaseOrderStatusAsync(po.Id, newStatus, po.Items);
             if (result != null)
             {
                 po.Status = result.Status;
@@ -1550,7 +1551,8 @@ public class Procurement : ComponentBase
 
     /// <summary>
     /// These are the manual steps of the workflow: draft to pending to approved to ordered. The
-    /// received and partially_received statuses are set only by ConfirmReceiving.
+    /// received and partially_received statuses are asked for only by ConfirmReceiving, and the
+    /// server decides between them from the received quantities sent with them.
     /// </summary>
     private Task SubmitPOForApproval(PurchaseOrder po) => UpdatePOStatus(po, "pending");
     private Task ApprovePO(PurchaseOrder po) => UpdatePOStatus(po, "approved");
