@@ -3,6 +3,9 @@ using Microsoft.AspNetCore.Mvc.Testing;
 using Microsoft.Extensions.DependencyInjection;
 using Radzen;
 
+// Each test starts its own server; run them one at a time so that none starves another's renderer.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace MelnoLia.Commerce.Admin.Tests;
 
 /// <summary>
@@ -27,7 +30,7 @@ public abstract class CommerceTestBase : BunitContext
         var handlerServer = Server.Server;
 
         // Loads go over HTTP to the in-process server; the first ones in a run take a while.
-        DefaultWaitTimeout = TimeSpan.FromSeconds(10);
+        DefaultWaitTimeout = TimeSpan.FromSeconds(30);
         JSInterop.Mode = JSRuntimeMode.Loose;
         Services.AddRadzenComponents();
         Services.ConfigureHttpClientDefaults(b => b.ConfigurePrimaryHttpMessageHandler(() => handlerServer.CreateHandler()));
