@@ -45,7 +45,9 @@ public static class SalesEndpoints
                 order.Subtotal = order.Items.Sum(i => i.TotalPrice);
                 order.Total = order.Subtotal + order.ShippingCost + order.Tax - order.DiscountAmount;
                 order.Id = Guid.NewGuid();
-                order.OrderNumber = $"{store.Settings.OrderPrefix}-{store.Settings.NextOrderNumber++}";
+                do
+                    order.OrderNumber = $"{store.Settings.OrderPrefix}-{store.Settings.NextOrderNumber++}";
+                while (store.Orders.Any(o => o.OrderNumber == order.OrderNumber));
                 order.CreatedAt = DateTime.UtcNow;
                 if (string.IsNullOrEmpty(order.Status))
                     order.Status = "pending";
