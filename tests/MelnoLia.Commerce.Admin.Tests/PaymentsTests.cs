@@ -1,6 +1,7 @@
 using System.Text.Json;
 using AngleSharp.Dom;
 using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Web;
 using Microsoft.Extensions.DependencyInjection;
 using MelnoLia.Commerce.Admin.Pages;
 using Radzen;
@@ -10,8 +11,8 @@ namespace MelnoLia.Commerce.Admin.Tests;
 
 public class PaymentsTests : CommerceTestBase
 {
-    /// <summary>The first render of a Radzen data grid in a test run can take several seconds.</summary>
-    private static readonly TimeSpan GridRender = TimeSpan.FromSeconds(20);
+    /// <summary>Each wait is generous: a Radzen grid's first render and the in-process server can be slow on a busy machine.</summary>
+    private static readonly TimeSpan Patience = TimeSpan.FromSeconds(30);
 
     private NavigationManager Nav => Services.GetRequiredService<NavigationManager>();
 
@@ -27,52 +28,53 @@ public class PaymentsTests : CommerceTestBase
         var dialogs = Render<RadzenDialog>();
         var cut = Render<ShippingMethodManagement>();
 
-        cut.WaitForAssertion(() => Assert.Contains("Express", cut.Markup), GridRender);
+        cut.WaitForAssertion(() => Assert.Contains("Express", cut.Markup), Patience);
         Assert.Contains("2-4 days", cut.Markup);
+        // Not awaited: the handler waits on the confirm dialog.
         cut.FindAll("button.rz-danger")[0].Click();
-        dialogs.WaitForAssertion(() => dialogs.FindAll("button").Single(b => b.TextContent.Contains("Delete")).Click());
+        dialogs.WaitForAssertion(() => dialogs.FindAll("button").Single(b => b.TextContent.Contains("Delete")).Click(), Patience);
 
-        cut.WaitForAssertion(() => Assert.DoesNotContain("Express", cut.Markup));
+        cut.WaitForAssertion(() => Assert.DoesNotContain("Express", cut.Markup), Patience);
         Assert.Equal("Standard", Assert.Single(Store.ShippingMethods).Name);
     }
 
     [Fact]
-    public void ShippingMethodEdit_CreatesThenUpdates_SavedFieldsComeBack()
+    public async Task ShippingMethodEdit_CreatesThenUpdates_SavedFieldsComeBack()
     {
         var cut = Render<ShippingMethodEdit>(p => p.Add(x => x.Id, Guid.Empty));
-        cut.FindAll("input.rz-textbox")[0].Change("Courier Plus");
-        cut.FindAll("input.rz-textbox")[1].Change("Evri");
-        cut.FindAll(".rz-numeric input")[0].Change("5.25");
-        cut.FindAll(".rz-numeric input")[4].Change("3");
-        cut.Find("form").Submit();
+        await cut.FindAll("input.rz-textbox")[0].ChangeAsync("Courier Plus");
+        await cut.FindAll("input.rz-textbox")[1].ChangeAsync("Evri");
+        await cut.FindAll(".rz-numeric input")[0].ChangeAsync("5.25");
+        await cut.FindAll(".rz-numeric input")[4].ChangeAsync("3");
+        await cut.Find("form").SubmitAsync(new EventArgs());
 
-        cut.WaitForAssertion(() => Assert.EndsWith("/commerce/admin/shipping", Nav.Uri));
+        cut.WaitForAssertion(() => Assert.EndsWith("/commerce/admin/shipping", Nav.Uri), Patience);
         var saved = Assert.Single(Store.ShippingMethods);
         Assert.Equal(("Courier Plus", "Evri", 5.25m, 3, true), (saved.Name, saved.Carrier, saved.BaseCost, saved.EstimatedDaysMax, saved.TrackingAvailable));
 
         var edit = Render<ShippingMethodEdit>(p => p.Add(x => x.Id, saved.Id));
-        edit.WaitForAssertion(() => Assert.Equal("Courier Plus", edit.FindAll("input.rz-textbox")[0].GetAttribute("value")));
+        edit.WaitForAssertion(() => Assert.Equal("Courier Plus", edit.FindAll("input.rz-textbox")[0].GetAttribute("value")), Patience);
         Assert.Equal("Evri", edit.FindAll("input.rz-textbox")[1].GetAttribute("value"));
-        edit.FindAll("input.rz-textbox")[1].Change("Yodel");
-        edit.Find("form").Submit();
+        await edit.FindAll("input.rz-textbox")[1].ChangeAsync("Yodel");
+        await edit.Find("form").SubmitAsync(new EventArgs());
 
-        edit.WaitForAssertion(() => Assert.Equal("Yodel", Store.ShippingMethods.Single().Carrier));
+        edit.WaitForAssertion(() => Assert.Equal("Yodel", Store.ShippingMethods.Single().Carrier), Patience);
         Assert.Equal(("Courier Plus", saved.Id), (Store.ShippingMethods[0].Name, Store.ShippingMethods[0].Id));
     }
 
     [Fact]
-    public void ShippingMethodEdit_EmptyNameOrUnknownId_ShowsErrorAndNeverSaves()
+    public async Task ShippingMethodEdit_EmptyNameOrUnknownId_ShowsErrorAndNeverSaves()
     {
         var cut = Render<ShippingMethodEdit>(p => p.Add(x => x.Id, Guid.Empty));
-        cut.FindAll("input.rz-textbox")[1].Change("Evri");
-        cut.Find("form").Submit();
+        await cut.FindAll("input.rz-textbox")[1].ChangeAsync("Evri");
+        await cut.Find("form").SubmitAsync(new EventArgs());
 
-        cut.WaitForAssertion(() => Assert.Contains("Failed to save", Notices));
+        cut.WaitForAssertion(() => Assert.Contains("Failed to save", Notices), Patience);
         Assert.Empty(Store.ShippingMethods);
         Assert.Equal("http://localhost/", Nav.Uri);
 
         var missing = Render<ShippingMethodEdit>(p => p.Add(x => x.Id, Guid.NewGuid()));
-        missing.WaitForAssertion(() => Assert.Contains("Shipping method not found", Notices));
+        missing.WaitForAssertion(() => Assert.Contains("Shipping method not found", Notices), Patience);
         Assert.EndsWith("/commerce/admin/shipping", Nav.Uri);
     }
 
@@ -82,13 +84,13 @@ public class PaymentsTests : CommerceTestBase
         Seed(s => s.ShippingMethods.Add(Shipping("Standard")));
         var dialogs = Render<RadzenDialog>();
         var cut = Render<ShippingMethodManagement>();
-        cut.WaitForAssertion(() => Assert.Contains("Standard", cut.Markup), GridRender);
+        cut.WaitForAssertion(() => Assert.Contains("Standard", cut.Markup), Patience);
         Seed(s => s.ShippingMethods.Clear());
 
         cut.Find("button.rz-danger").Click();
-        dialogs.WaitForAssertion(() => dialogs.FindAll("button").Single(b => b.TextContent.Contains("Delete")).Click());
+        dialogs.WaitForAssertion(() => dialogs.FindAll("button").Single(b => b.TextContent.Contains("Delete")).Click(), Patience);
 
-        cut.WaitForAssertion(() => Assert.Contains("Failed to delete shipping method", Notices));
+        cut.WaitForAssertion(() => Assert.Contains("Failed to delete shipping method", Notices), Patience);
         Assert.Contains("Standard", cut.Markup);
     }
 
@@ -96,26 +98,26 @@ public class PaymentsTests : CommerceTestBase
         cut.FindAll(".provider-card").Single(c => c.QuerySelector("h3")!.TextContent == name);
 
     [Fact]
-    public void PaymentSettings_ConfigureEscrowProvider_StoredValuesComeBackInTheDialog()
+    public async Task PaymentSettings_ConfigureEscrowProvider_StoredValuesComeBackInTheDialog()
     {
         var cut = Render<PaymentSettings>();
-        cut.WaitForAssertion(() => Assert.Equal(7, cut.FindAll(".provider-card").Count));
-        Card(cut, "SilverDotPay").QuerySelector(".btn-configure")!.Click();
-        cut.WaitForAssertion(() => cut.Find(".config-dialog"));
+        cut.WaitForAssertion(() => Assert.Equal(7, cut.FindAll(".provider-card").Count), Patience);
+        await Card(cut, "SilverDotPay").QuerySelector(".btn-configure")!.ClickAsync(new MouseEventArgs());
+        cut.WaitForAssertion(() => cut.Find(".config-dialog"), Patience);
         string[] values = ["https://pay.example", "M-42", "key-1", "whs-1"];
         for (var i = 0; i < values.Length; i++)
-            cut.FindAll(".dialog-body input")[i].Change(values[i]);
-        cut.FindAll(".dialog-body input")[4].Change(true);
-        cut.FindAll(".dialog-body input")[5].Change("30");
-        cut.Find(".dialog-footer .btn-primary").Click();
+            await cut.FindAll(".dialog-body input")[i].ChangeAsync(values[i]);
+        await cut.FindAll(".dialog-body input")[4].ChangeAsync(true);
+        await cut.FindAll(".dialog-body input")[5].ChangeAsync("30");
+        await cut.Find(".dialog-footer .btn-primary").ClickAsync(new MouseEventArgs());
 
-        cut.WaitForAssertion(() => Assert.Contains("CONFIGURED", Card(cut, "SilverDotPay").TextContent));
+        cut.WaitForAssertion(() => Assert.Contains("CONFIGURED", Card(cut, "SilverDotPay").TextContent), Patience);
         var stored = Store.PaymentProviders.Single(p => p.ProviderName == "silverdotpay").Config!;
         Assert.Equal("M-42", stored["MerchantId"].GetString());
         Assert.True(stored["EnableEscrow"].GetBoolean());
 
-        Card(cut, "SilverDotPay").QuerySelector(".btn-configure")!.Click();
-        cut.WaitForAssertion(() => Assert.Equal("https://pay.example", cut.FindAll(".dialog-body input")[0].GetAttribute("value")));
+        await Card(cut, "SilverDotPay").QuerySelector(".btn-configure")!.ClickAsync(new MouseEventArgs());
+        cut.WaitForAssertion(() => Assert.Equal("https://pay.example", cut.FindAll(".dialog-body input")[0].GetAttribute("value")), Patience);
         var inputs = cut.FindAll(".dialog-body input");
         Assert.Equal(values, inputs.Take(4).Select(i => i.GetAttribute("value")));
         Assert.True(inputs[4].HasAttribute("checked"));
@@ -123,7 +125,7 @@ public class PaymentsTests : CommerceTestBase
     }
 
     [Fact]
-    public void PaymentSettings_TestReportsMissingKeys_ToggleEnablesAndDisables()
+    public async Task PaymentSettings_TestReportsMissingKeys_ToggleEnablesAndDisables()
     {
         JsonElement Text(string s) => JsonSerializer.SerializeToElement(s);
         Seed(s =>
@@ -132,65 +134,65 @@ public class PaymentsTests : CommerceTestBase
             s.PaymentProviders.Single(p => p.ProviderName == "stripe").Config = new() { ["PublishableKey"] = Text("pk"), ["SecretKey"] = Text("") };
         });
         var cut = Render<PaymentSettings>();
-        cut.WaitForAssertion(() => Assert.Equal(7, cut.FindAll(".provider-card").Count));
+        cut.WaitForAssertion(() => Assert.Equal(7, cut.FindAll(".provider-card").Count), Patience);
 
-        Card(cut, "PayPal").QuerySelector(".btn-test")!.Click();
-        cut.WaitForAssertion(() => Assert.Contains("PayPal configuration is complete", Card(cut, "PayPal").QuerySelector(".test-result.success")!.TextContent));
-        Card(cut, "Stripe").QuerySelector(".btn-test")!.Click();
-        cut.WaitForAssertion(() => Assert.Contains("Stripe is missing: SecretKey", Card(cut, "Stripe").QuerySelector(".test-result.error")!.TextContent));
+        await Card(cut, "PayPal").QuerySelector(".btn-test")!.ClickAsync(new MouseEventArgs());
+        cut.WaitForAssertion(() => Assert.Contains("PayPal configuration is complete", Card(cut, "PayPal").QuerySelector(".test-result.success")!.TextContent), Patience);
+        await Card(cut, "Stripe").QuerySelector(".btn-test")!.ClickAsync(new MouseEventArgs());
+        cut.WaitForAssertion(() => Assert.Contains("Stripe is missing: SecretKey", Card(cut, "Stripe").QuerySelector(".test-result.error")!.TextContent), Patience);
 
-        Card(cut, "Stripe").QuerySelector(".btn-toggle")!.Click();
-        cut.WaitForAssertion(() => Assert.Contains("ENABLED", Card(cut, "Stripe").TextContent));
+        await Card(cut, "Stripe").QuerySelector(".btn-toggle")!.ClickAsync(new MouseEventArgs());
+        cut.WaitForAssertion(() => Assert.Contains("ENABLED", Card(cut, "Stripe").TextContent), Patience);
         Assert.True(Store.PaymentProviders.Single(p => p.ProviderName == "stripe").IsEnabled);
-        Card(cut, "Stripe").QuerySelector(".btn-toggle")!.Click();
-        cut.WaitForAssertion(() => Assert.DoesNotContain("ENABLED", Card(cut, "Stripe").TextContent));
+        await Card(cut, "Stripe").QuerySelector(".btn-toggle")!.ClickAsync(new MouseEventArgs());
+        cut.WaitForAssertion(() => Assert.DoesNotContain("ENABLED", Card(cut, "Stripe").TextContent), Patience);
         Assert.False(Store.PaymentProviders.Single(p => p.ProviderName == "stripe").IsEnabled);
     }
 
     [Fact]
-    public void PaymentMethods_AddEditToggleDelete()
+    public async Task PaymentMethods_AddEditToggleDelete()
     {
         Seed(s => s.PaymentMethods.Add(new PaymentMethod { Id = Guid.NewGuid(), Name = "Card", Code = "card", IsEnabled = true, IsDefault = true, SortOrder = 1 }));
         var cut = Render<PaymentMethodManagement>();
-        cut.WaitForAssertion(() => Assert.Single(cut.FindAll(".payment-card")));
+        cut.WaitForAssertion(() => Assert.Single(cut.FindAll(".payment-card")), Patience);
 
-        cut.Find(".page-header .btn-primary").Click();
-        cut.FindAll(".dialog-body input")[0].Change("Cash on Delivery");
-        cut.FindAll(".dialog-body input")[1].Change("cod");
-        cut.Find(".dialog-body select").Change("2");
-        cut.FindAll(".dialog-body input[type=checkbox]")[1].Change(true);
-        cut.Find(".dialog-footer .btn-primary").Click();
-        cut.WaitForAssertion(() => Assert.Equal(2, cut.FindAll(".payment-card").Count));
+        await cut.Find(".page-header .btn-primary").ClickAsync(new MouseEventArgs());
+        await cut.FindAll(".dialog-body input")[0].ChangeAsync("Cash on Delivery");
+        await cut.FindAll(".dialog-body input")[1].ChangeAsync("cod");
+        await cut.Find(".dialog-body select").ChangeAsync("2");
+        await cut.FindAll(".dialog-body input[type=checkbox]")[1].ChangeAsync(true);
+        await cut.Find(".dialog-footer .btn-primary").ClickAsync(new MouseEventArgs());
+        cut.WaitForAssertion(() => Assert.Equal(2, cut.FindAll(".payment-card").Count), Patience);
         var cod = Store.PaymentMethods.Single(m => m.Code == "cod");
         Assert.Equal((2, 2, true), (cod.Type, cod.SortOrder, cod.IsDefault));
         Assert.False(Store.PaymentMethods.Single(m => m.Code == "card").IsDefault);
 
-        cut.FindAll(".payment-card")[1].QuerySelector("[title=Edit]")!.Click();
+        await cut.FindAll(".payment-card")[1].QuerySelector("[title=Edit]")!.ClickAsync(new MouseEventArgs());
         Assert.Equal("Cash on Delivery", cut.FindAll(".dialog-body input")[0].GetAttribute("value"));
-        cut.FindAll(".dialog-body input")[0].Change("Cash");
-        cut.Find(".dialog-footer .btn-primary").Click();
-        cut.WaitForAssertion(() => Assert.Equal("Cash", cut.FindAll(".payment-card h3")[1].TextContent));
+        await cut.FindAll(".dialog-body input")[0].ChangeAsync("Cash");
+        await cut.Find(".dialog-footer .btn-primary").ClickAsync(new MouseEventArgs());
+        cut.WaitForAssertion(() => Assert.Equal("Cash", cut.FindAll(".payment-card h3")[1].TextContent), Patience);
 
-        cut.FindAll(".payment-card")[1].QuerySelector("[title=Disable]")!.Click();
-        cut.WaitForAssertion(() => Assert.Contains("Disabled", cut.FindAll(".payment-card")[1].TextContent));
+        await cut.FindAll(".payment-card")[1].QuerySelector("[title=Disable]")!.ClickAsync(new MouseEventArgs());
+        cut.WaitForAssertion(() => Assert.Contains("Disabled", cut.FindAll(".payment-card")[1].TextContent), Patience);
         Assert.False(Store.PaymentMethods.Single(m => m.Code == "cod").IsEnabled);
 
-        cut.FindAll(".payment-card")[1].QuerySelector("[title=Delete]")!.Click();
-        cut.WaitForAssertion(() => Assert.Single(cut.FindAll(".payment-card")));
+        await cut.FindAll(".payment-card")[1].QuerySelector("[title=Delete]")!.ClickAsync(new MouseEventArgs());
+        cut.WaitForAssertion(() => Assert.Single(cut.FindAll(".payment-card")), Patience);
         Assert.Equal("card", Assert.Single(Store.PaymentMethods).Code);
     }
 
     [Fact]
-    public void PaymentMethods_SaveWithEmptyName_ShowsTheServersMessageAndKeepsTheDialog()
+    public async Task PaymentMethods_SaveWithEmptyName_ShowsTheServersMessageAndKeepsTheDialog()
     {
         var cut = Render<PaymentMethodManagement>();
-        cut.WaitForAssertion(() => cut.Find(".payment-methods-grid"));
+        cut.WaitForAssertion(() => cut.Find(".payment-methods-grid"), Patience);
 
-        cut.Find(".page-header .btn-primary").Click();
-        cut.FindAll(".dialog-body input")[1].Change("cod");
-        cut.Find(".dialog-footer .btn-primary").Click();
+        await cut.Find(".page-header .btn-primary").ClickAsync(new MouseEventArgs());
+        await cut.FindAll(".dialog-body input")[1].ChangeAsync("cod");
+        await cut.Find(".dialog-footer .btn-primary").ClickAsync(new MouseEventArgs());
 
-        cut.WaitForAssertion(() => Assert.Contains("Failed to save: Name is required", cut.Markup));
+        cut.WaitForAssertion(() => Assert.Contains("Failed to save: Name is required", cut.Markup), Patience);
         Assert.Equal("cod", cut.FindAll(".dialog-body input")[1].GetAttribute("value"));
         Assert.Empty(Store.PaymentMethods);
     }
@@ -203,8 +205,8 @@ public class PaymentsTests : CommerceTestBase
         var settings = Render<PaymentSettings>();
         var methods = Render<PaymentMethodManagement>();
 
-        settings.WaitForAssertion(() => Assert.Equal(7, settings.FindAll(".provider-card").Count));
+        settings.WaitForAssertion(() => Assert.Equal(7, settings.FindAll(".provider-card").Count), Patience);
         Assert.Equal(3, settings.FindAll(".badge-enabled").Count);
-        methods.WaitForAssertion(() => Assert.Contains("Failed to load payment methods", methods.Find(".error-state").TextContent));
+        methods.WaitForAssertion(() => Assert.Contains("Failed to load payment methods", methods.Find(".error-state").TextContent), Patience);
     }
 }
