@@ -143,7 +143,7 @@ public static class ProcurementEndpoints
                 if (po == null)
                     return Results.NotFound(new { error = "Purchase order not found" });
                 if (!NextStatuses.TryGetValue(po.Status, out var next) || !next.Contains(change.Status))
-                    return Results.BadRequest(new { error = $"A {po.Status} purchase order cannot become {change.Status}" });
+                    return Results.BadRequest(new { error = $"Cannot move a purchase order from {po.Status} to {change.Status}" });
 
                 foreach (var sent in change.Items ?? [])
                 {
