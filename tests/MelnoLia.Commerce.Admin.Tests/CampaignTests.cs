@@ -96,9 +96,9 @@ public class CampaignTests : CommerceTestBase
         cut.Find("input[placeholder='Search campaigns...']").KeyPress("Enter");
         cut.WaitForAssertion(() => Assert.Equal(new[] { "Old News" }, cut.FindAll("tr a").Select(a => a.TextContent)));
         cut.Find("input[placeholder='Search campaigns...']").Input("");
-        cut.Find("li[aria-label='Paused']").Click();
+        cut.WaitForAssertion(() => cut.Find("li[aria-label='Paused']").Click());
         cut.WaitForAssertion(() => Assert.Equal(new[] { "Winter Hints" }, cut.FindAll("tr a").Select(a => a.TextContent)));
-        cut.Find("li[aria-label='All']").Click();
+        cut.WaitForAssertion(() => cut.Find("li[aria-label='All']").Click());
         cut.WaitForAssertion(() => Assert.Equal(6, cut.FindAll("tr a").Count));
 
         Act("Spring Sale", "Send Now", "Send Now");
@@ -183,12 +183,13 @@ public class CampaignTests : CommerceTestBase
             s.GiftCards.Add(Card("GC-USED", 50, spent: 50));
         });
         var cut = Render<GiftCardManagement>();
-        cut.WaitForAssertion(() => Assert.Equal(4, cut.FindAll("td code").Count));
+        cut.WaitForAssertion(() => Assert.Contains("Total Cards", cut.Markup));
+        Assert.Equal(4, cut.FindAll("td code").Count);
 
         foreach (var (option, code) in new[] { ("Active", "GC-LIVE"), ("Inactive", "GC-OFF"), ("Expired", "GC-OLD"), ("Fully Redeemed", "GC-USED") })
         {
-            cut.Find($"li[aria-label='{option}']").Click();
-            Assert.Equal(new[] { code }, cut.FindAll("td code").Select(c => c.TextContent));
+            cut.WaitForAssertion(() => cut.Find($"li[aria-label='{option}']").Click());
+            cut.WaitForAssertion(() => Assert.Equal(new[] { code }, cut.FindAll("td code").Select(c => c.TextContent)));
         }
     }
 
