@@ -12,7 +12,7 @@ public partial class Store
     public List<TierInfo> LoyaltyTiers { get; set; } = new()
     {
         new() { Name = "bronze", MinimumLifetimePoints = 0, Description = "Every member starts here", PointsMultiplier = 1m, Benefits = { "1 point per £1 spent" } },
-        new() { Name = "silver", MinimumLifetimePoints = 1000, Description = "For regular customers", PointsMultiplier = 1.25m, Benefits = { "Birthday bonus" } },
+        new() { Name = "silver", MinimumLifetimePoints = 1000, Description = "For regular customers", PointsMultiplier = 1.2m, Benefits = { "Birthday bonus" } },
         new() { Name = "gold", MinimumLifetimePoints = 5000, Description = "For loyal customers", PointsMultiplier = 1.5m, Benefits = { "Birthday bonus", "Free shipping" } },
         new() { Name = "platinum", MinimumLifetimePoints = 10000, Description = "Our best customers", PointsMultiplier = 2m, Benefits = { "Birthday bonus", "Free shipping", "Early access to sales" } }
     };
