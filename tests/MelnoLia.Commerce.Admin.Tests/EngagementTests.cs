@@ -33,7 +33,7 @@ public class EngagementTests : CommerceTestBase
         cut.FindAll("button").First(b => b.TextContent.Trim().EndsWith(text)).Click();
 
     /// <summary>Opens the row's Award or Adjust dialog, enters points and reason and confirms.</summary>
-    private static void EnterPoints(IRenderedComponent<LoyaltyManagement> cut, IRenderedComponent<RadzenDialog> dialogs, string row, string action, string points, string reason)
+    private static void EnterPoints(IRenderedComponent<LoyaltyManagement> cut, IRenderedComponent<RadzenDialog> dialogs, string action, string points, string reason)
     {
         cut.Find($"button[title='{action} Points']").Click();
         dialogs.WaitForAssertion(() => Assert.Equal(2, dialogs.FindAll("input").Count), Wait);
@@ -90,11 +90,11 @@ public class EngagementTests : CommerceTestBase
         var cut = Render<LoyaltyManagement>();
         cut.WaitForAssertion(() => Assert.Contains("BRONZE", cut.Markup), Wait);
 
-        EnterPoints(cut, dialogs, "Ben", "Award", "800", "Promotional bonus");
+        EnterPoints(cut, dialogs, "Award", "800", "Promotional bonus");
         cut.WaitForAssertion(() => Assert.Contains("SILVER", cut.Markup), Wait);
         Assert.Contains("1,100", cut.Markup);
 
-        EnterPoints(cut, dialogs, "Ben", "Adjust", "-200", "Correction");
+        EnterPoints(cut, dialogs, "Adjust", "-200", "Correction");
         cut.WaitForAssertion(() => Assert.Contains("Points adjusted by -200", Notes), Wait);
         cut.WaitForAssertion(() => Assert.Contains(">900<", cut.Markup), Wait);
         Assert.Contains("SILVER", cut.Markup);
@@ -109,9 +109,9 @@ public class EngagementTests : CommerceTestBase
         var cut = Render<LoyaltyManagement>();
         cut.WaitForAssertion(() => Assert.Contains("BRONZE", cut.Markup), Wait);
 
-        EnterPoints(cut, dialogs, "Ben", "Adjust", "0", "Correction");
-        EnterPoints(cut, dialogs, "Ben", "Adjust", "-50", "");
-        EnterPoints(cut, dialogs, "Ben", "Adjust", "-500", "Too much");
+        EnterPoints(cut, dialogs, "Adjust", "0", "Correction");
+        EnterPoints(cut, dialogs, "Adjust", "-50", "");
+        EnterPoints(cut, dialogs, "Adjust", "-500", "Too much");
 
         cut.WaitForAssertion(() => Assert.Contains("Failed to adjust points", Notes), Wait);
         Assert.Single(Notes);
