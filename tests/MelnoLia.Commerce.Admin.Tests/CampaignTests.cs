@@ -8,9 +8,6 @@ namespace MelnoLia.Commerce.Admin.Tests;
 
 public class CampaignTests : CommerceTestBase
 {
-    /// <summary>Loads go over HTTP to the in-process server, which can be slow on a busy machine.</summary>
-    public CampaignTests() => DefaultWaitTimeout = TimeSpan.FromSeconds(30);
-
     private static GiftCard Card(string code, decimal issued, decimal spent = 0, bool active = true, int expiresInDays = 365, string? email = null) => new()
     {
         Id = Guid.NewGuid(), Code = code, InitialBalance = issued, IsActive = active, RecipientEmail = email,

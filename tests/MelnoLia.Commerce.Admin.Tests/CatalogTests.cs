@@ -7,9 +7,6 @@ namespace MelnoLia.Commerce.Admin.Tests;
 
 public class CatalogTests : CommerceTestBase
 {
-    // The first render of a Radzen grid can take many seconds on a busy machine.
-    public CatalogTests() => DefaultWaitTimeout = TimeSpan.FromSeconds(30);
-
     private NavigationManager Nav => Services.GetRequiredService<NavigationManager>();
 
     private Product AddProduct(string name, string sku, int stock, int? threshold = null)

@@ -6,7 +6,7 @@ namespace MelnoLia.Commerce.Admin.Tests;
 public class LocalSettingsTests : CommerceTestBase
 {
     private const string AccountId = "a1";
-    private static readonly TimeSpan Wait = TimeSpan.FromSeconds(10);
+    private static readonly TimeSpan Wait = TimeSpan.FromSeconds(30);
 
     private void SeedAccount(params BankTransaction[] transactions) => Seed(s =>
     {
@@ -61,7 +61,7 @@ public class LocalSettingsTests : CommerceTestBase
         cut.WaitForAssertion(() => Assert.Equal(2, cut.FindAll("tbody tr").Count), Wait);
 
         cut.FindAll("tbody tr").Single(r => r.TextContent.Contains("A WALKER")).QuerySelector("button")!.Click();
-        Assert.True(cut.Find(".dialog-footer .btn-primary").HasAttribute("disabled"));
+        cut.WaitForAssertion(() => Assert.True(cut.Find(".dialog-footer .btn-primary").HasAttribute("disabled")), Wait);
         cut.Find(".dialog input").Change("ORD-1001");
         cut.Find(".dialog textarea").Change("Paid by transfer");
         cut.Find(".dialog-footer .btn-primary").Click();

@@ -10,12 +10,6 @@ public class SalesTests : CommerceTestBase
 {
     private static readonly Guid AliceId = Guid.NewGuid();
 
-    public SalesTests()
-    {
-        // The in-process server's first answer can take seconds on a busy machine.
-        DefaultWaitTimeout = TimeSpan.FromSeconds(30);
-    }
-
     private NavigationManager Nav => Services.GetRequiredService<NavigationManager>();
 
     private IEnumerable<string> Notes => Services.GetRequiredService<NotificationService>().Messages.Select(m => m.Detail);
