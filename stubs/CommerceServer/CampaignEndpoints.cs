@@ -1,4 +1,4 @@
-// Stand-in for the Commerce Server: gift cards and email campaigns of area F in CONTRACTS.md.
+// Stand-in for the Commerce Server: gift cards and email campaigns.
 using MelnoLia.Commerce.Admin.Models;
 
 namespace CommerceServer;

@@ -1,4 +1,4 @@
-// Stand-in for the Commerce Server: area B of CONTRACTS.md.
+// Stand-in for the Commerce Server: products, categories and inventory.
 using MelnoLia.Commerce.Admin.Models;
 
 namespace CommerceServer;

@@ -1,4 +1,4 @@
-// Stand-in for the Commerce Server: area G of CONTRACTS.md.
+// Stand-in for the Commerce Server: loyalty program and referrals.
 // Loyalty balances, lifetime points and tiers are computed from each account's transactions;
 // referral figures from the referrals.
 using MelnoLia.Commerce.Admin.Models;

@@ -1,4 +1,4 @@
-// Stand-in for the Commerce Server: area F of CONTRACTS.md.
+// Stand-in for the Commerce Server: discount codes and product reviews.
 using MelnoLia.Commerce.Admin.Models;
 
 namespace CommerceServer;

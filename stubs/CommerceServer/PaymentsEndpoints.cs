@@ -1,4 +1,4 @@
-// Stand-in for the Commerce Server: area E of CONTRACTS.md.
+// Stand-in for the Commerce Server: shipping methods, payment providers and payment methods.
 using System.Text.Json;
 using MelnoLia.Commerce.Admin.Models;
 

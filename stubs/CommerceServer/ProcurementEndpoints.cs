@@ -1,4 +1,4 @@
-// Stand-in for the Commerce Server: area H of CONTRACTS.md.
+// Stand-in for the Commerce Server: suppliers, purchase orders and receiving.
 using System.Text.Json;
 using System.Text.Json.Nodes;
 using MelnoLia.Commerce.Admin.Models;

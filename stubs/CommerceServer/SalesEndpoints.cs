@@ -1,4 +1,4 @@
-// Stand-in for the Commerce Server: area C of CONTRACTS.md.
+// Stand-in for the Commerce Server: orders, customers and wishlists.
 using MelnoLia.Commerce.Admin.Models;
 
 namespace CommerceServer;
