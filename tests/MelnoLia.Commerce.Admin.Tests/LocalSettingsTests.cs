@@ -20,6 +20,7 @@ public class LocalSettingsTests : CommerceTestBase
     private static void OpenImport(IRenderedComponent<BankReconciliation> cut, string csv)
     {
         cut.Find(".header-actions .btn-secondary").Click();
+        cut.WaitForElement(".dialog", Wait);
         cut.FindComponent<InputFile>().UploadFiles(InputFileContent.CreateFromText(csv, "statement.csv"));
     }
 
@@ -31,6 +32,7 @@ public class LocalSettingsTests : CommerceTestBase
         cut.WaitForAssertion(() => Assert.Single(cut.FindAll(".account-card")), Wait);
 
         cut.Find(".header-actions .btn-primary").Click();
+        cut.WaitForElement(".dialog input", Wait);
         cut.FindAll(".dialog input")[0].Change("Savings");
         cut.FindAll(".dialog input")[1].Change("87654321");
         cut.FindAll(".dialog input")[2].Change("65-43-21");
@@ -105,6 +107,7 @@ public class LocalSettingsTests : CommerceTestBase
         cut.WaitForAssertion(() => Assert.Single(cut.FindAll("tbody tr")), Wait);
 
         cut.Find(".page-header .btn-primary").Click();
+        cut.WaitForElement(".dialog input", Wait);
         cut.FindAll(".dialog input")[0].Change("Standard VAT");
         cut.FindAll(".dialog input")[1].Change("VAT_STANDARD");
         cut.FindAll(".dialog input")[2].Change("20");
@@ -113,6 +116,7 @@ public class LocalSettingsTests : CommerceTestBase
         cut.WaitForAssertion(() => Assert.Contains("20.00%", cut.Markup), Wait);
 
         cut.FindAll("tbody tr")[0].QuerySelector(".btn-icon")!.Click();
+        cut.WaitForElement(".dialog input", Wait);
         cut.FindAll(".dialog input")[2].Change("0.5");
         cut.FindAll(".dialog input[type=checkbox]")[1].Change(true);
         cut.Find(".dialog-footer .btn-primary").Click();

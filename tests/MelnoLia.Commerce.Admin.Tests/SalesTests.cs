@@ -69,6 +69,7 @@ public class SalesTests : CommerceTestBase
         var cut = Render<OrderManagement>();
         cut.WaitForAssertion(() => Assert.Contains("rz-data-grid", cut.Markup));
         cut.FindAll("button").First(b => b.TextContent.Contains("Create Order")).Click();
+        cut.WaitForElement("input[type=email]");
         cut.Find("input[type=email]").Change("Alice@Example.com");
         cut.FindAll("button").First(b => b.TextContent.Contains("Add Item")).Click();
         foreach (var (i, value) in new[] { (0, "Desk Lamp"), (2, "2"), (3, "12.50") })
@@ -97,6 +98,7 @@ public class SalesTests : CommerceTestBase
         var cut = Render<OrderManagement>();
         cut.WaitForAssertion(() => Assert.Contains("rz-data-grid", cut.Markup));
         cut.FindAll("button").First(b => b.TextContent.Contains("Create Order")).Click();
+        cut.WaitForElement("input[type=email]");
         cut.Find("input[type=email]").Change("dana@example.com");
         foreach (var (name, qty) in new[] { ("Desk Lamp", "1"), ("Chair", "0") })
         {
