@@ -39,8 +39,7 @@ public partial class CommerceApiClient
     public async Task<bool> DeletePaymentMethodAsync(Guid id)
     {
         using var response = await SendRawAsync(HttpMethod.Delete, $"api/payment-methods/{id}", null);
-        if (!response.IsSuccessStatusCode)
-            throw new HttpRequestException(await ReadErrorAsync(response), null, response.StatusCode);
+        await EnsureSuccessAsync(response);
         return true;
     }
 }

@@ -44,8 +44,7 @@ public partial class CommerceApiClient
     private async Task<T?> SendAsync<T>(HttpMethod method, string path, object? body = null)
     {
         using var response = await SendRawAsync(method, path, body);
-        if (!response.IsSuccessStatusCode)
-            throw new HttpRequestException(await ReadErrorAsync(response), null, response.StatusCode);
+        await EnsureSuccessAsync(response);
         return await response.Content.ReadFromJsonAsync<T>(JsonOptions);
     }
 
@@ -95,7 +94,16 @@ public partial class CommerceApiClient
         }
     }
 
-    /// <summary>The server's error text: the "error" or "message" field of a JSON body, else the body or status.</summary>
+    /// <summary>
+    /// Throws on a non-2xx answer with the server's error text: the "error" or "message" field of
+    /// a JSON body, else the body or status.
+    /// </summary>
+    private static async Task EnsureSuccessAsync(HttpResponseMessage response)
+    {
+        if (!response.IsSuccessStatusCode)
+            throw new HttpRequestException(await ReadErrorAsync(response), null, response.StatusCode);
+    }
+
     private static async Task<string> ReadErrorAsync(HttpResponseMessage response)
     {
         var text = await response.Content.ReadAsStringAsync();
