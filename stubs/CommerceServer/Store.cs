@@ -53,7 +53,6 @@ public class BankTransaction
     public string Id { get; set; } = "";
     public string BankAccountId { get; set; } = "";
     public DateTime TransactionDate { get; set; }
-    public DateTime Date => TransactionDate;
     public string Description { get; set; } = "";
     public string? Reference { get; set; }
     public decimal Amount { get; set; }
