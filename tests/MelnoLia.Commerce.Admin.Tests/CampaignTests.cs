@@ -36,7 +36,7 @@ public class CampaignTests : CommerceTestBase
         cut.WaitForAssertion(() => Assert.Contains("£75.00", cut.Markup));
         Assert.Contains("£55.00", cut.Markup);
         cut.Find("input[placeholder='Search by code...']").Input("alice");
-        Assert.DoesNotContain("GC-BBBB", cut.Markup);
+        cut.WaitForAssertion(() => Assert.DoesNotContain("GC-BBBB", cut.Markup));
         Assert.Contains("GC-AAAA", cut.Markup);
 
         cut.FindAll("button").Single(b => b.TextContent.Contains("Create Gift Card")).Click();

@@ -7,8 +7,6 @@ namespace MelnoLia.Commerce.Admin.Tests;
 
 public class EngagementTests : CommerceTestBase
 {
-    private static readonly TimeSpan Wait = TimeSpan.FromSeconds(60);
-
     private IEnumerable<string> Notes => Services.GetRequiredService<NotificationService>().Messages.Select(m => m.Detail);
 
     private Guid SeedMember(string first, params (int Points, string Type)[] transactions)
@@ -36,7 +34,7 @@ public class EngagementTests : CommerceTestBase
     private static void EnterPoints(IRenderedComponent<LoyaltyManagement> cut, IRenderedComponent<RadzenDialog> dialogs, string action, string points, string reason)
     {
         cut.Find($"button[title='{action} Points']").Click();
-        dialogs.WaitForAssertion(() => Assert.Equal(2, dialogs.FindAll("input").Count), Wait);
+        dialogs.WaitForAssertion(() => Assert.Equal(2, dialogs.FindAll("input").Count));
         dialogs.FindAll("input")[0].Change(points);
         dialogs.FindAll("input")[1].Change(reason);
         dialogs.FindAll("button").First(b => b.TextContent.Trim() == action).Click();
@@ -50,7 +48,7 @@ public class EngagementTests : CommerceTestBase
 
         var cut = Render<LoyaltyManagement>();
 
-        cut.WaitForAssertion(() => Assert.Contains("Accounts by Tier", cut.Markup), Wait);
+        cut.WaitForAssertion(() => Assert.Contains("Accounts by Tier", cut.Markup));
         Assert.Contains("Alice Test", cut.Markup);
         Assert.Contains("4,500", cut.Markup);
         Assert.Contains("£10.00", cut.Markup);
@@ -58,10 +56,10 @@ public class EngagementTests : CommerceTestBase
         cut.Find("input[placeholder='Min points']").Change("300");
         cut.Find("input[placeholder='Max points']").Change("300");
         ClickText(cut, "Search");
-        cut.WaitForAssertion(() => { Assert.Contains("Ben Test", cut.Markup); Assert.DoesNotContain("Alice Test", cut.Markup); }, Wait);
+        cut.WaitForAssertion(() => { Assert.Contains("Ben Test", cut.Markup); Assert.DoesNotContain("Alice Test", cut.Markup); });
 
         Pick(cut, "Gold");
-        cut.WaitForAssertion(() => Assert.Contains("No loyalty accounts found", cut.Markup), Wait);
+        cut.WaitForAssertion(() => Assert.Contains("No loyalty accounts found", cut.Markup));
     }
 
     [Fact]
@@ -70,14 +68,14 @@ public class EngagementTests : CommerceTestBase
         SeedMember("Alice", (5200, "earn"), (-1000, "redeem"));
         var dialogs = Render<RadzenDialog>();
         var cut = Render<LoyaltyManagement>();
-        cut.WaitForAssertion(() => Assert.Contains("Accounts by Tier", cut.Markup), Wait);
+        cut.WaitForAssertion(() => Assert.Contains("Accounts by Tier", cut.Markup));
 
         ClickText(cut, "View Tiers");
-        dialogs.WaitForAssertion(() => Assert.Contains("10,000+ points", dialogs.Markup), Wait);
+        dialogs.WaitForAssertion(() => Assert.Contains("10,000+ points", dialogs.Markup));
         Assert.Contains("Free shipping", dialogs.Markup);
 
         cut.Find("button[title='View Transactions']").Click();
-        dialogs.WaitForAssertion(() => Assert.Contains("Transactions - Alice Test", dialogs.Markup), Wait);
+        dialogs.WaitForAssertion(() => Assert.Contains("Transactions - Alice Test", dialogs.Markup));
         Assert.Contains("redeem -1000", dialogs.Markup);
         Assert.Contains("+5200", dialogs.Markup);
     }
@@ -88,15 +86,15 @@ public class EngagementTests : CommerceTestBase
         var id = SeedMember("Ben", (300, "earn"));
         var dialogs = Render<RadzenDialog>();
         var cut = Render<LoyaltyManagement>();
-        cut.WaitForAssertion(() => Assert.Contains("BRONZE", cut.Markup), Wait);
+        cut.WaitForAssertion(() => Assert.Contains("BRONZE", cut.Markup));
 
         EnterPoints(cut, dialogs, "Award", "800", "Promotional bonus");
-        cut.WaitForAssertion(() => Assert.Contains("SILVER", cut.Markup), Wait);
+        cut.WaitForAssertion(() => Assert.Contains("SILVER", cut.Markup));
         Assert.Contains("1,100", cut.Markup);
 
         EnterPoints(cut, dialogs, "Adjust", "-200", "Correction");
-        cut.WaitForAssertion(() => Assert.Contains("Points adjusted by -200", Notes), Wait);
-        cut.WaitForAssertion(() => Assert.Contains(">900<", cut.Markup), Wait);
+        cut.WaitForAssertion(() => Assert.Contains("Points adjusted by -200", Notes));
+        cut.WaitForAssertion(() => Assert.Contains(">900<", cut.Markup));
         Assert.Contains("SILVER", cut.Markup);
         Assert.Equal(new[] { 300, 800, -200 }, Store.LoyaltyAccounts.Single(m => m.CustomerId == id).Transactions.Select(t => t.Points));
     }
@@ -107,13 +105,13 @@ public class EngagementTests : CommerceTestBase
         var id = SeedMember("Ben", (300, "earn"));
         var dialogs = Render<RadzenDialog>();
         var cut = Render<LoyaltyManagement>();
-        cut.WaitForAssertion(() => Assert.Contains("BRONZE", cut.Markup), Wait);
+        cut.WaitForAssertion(() => Assert.Contains("BRONZE", cut.Markup));
 
         EnterPoints(cut, dialogs, "Adjust", "0", "Correction");
         EnterPoints(cut, dialogs, "Adjust", "-50", "");
         EnterPoints(cut, dialogs, "Adjust", "-500", "Too much");
 
-        cut.WaitForAssertion(() => Assert.Contains("Failed to adjust points", Notes), Wait);
+        cut.WaitForAssertion(() => Assert.Contains("Failed to adjust points", Notes));
         Assert.Single(Notes);
         Assert.Single(Store.LoyaltyAccounts.Single(m => m.CustomerId == id).Transactions);
     }
@@ -147,16 +145,16 @@ public class EngagementTests : CommerceTestBase
         var dialogs = Render<RadzenDialog>();
         var cut = Render<ReferralManagement>();
 
-        cut.WaitForAssertion(() => Assert.Contains("Rewards Issued", cut.Markup), Wait);
+        cut.WaitForAssertion(() => Assert.Contains("Rewards Issued", cut.Markup));
         Assert.Contains("£15.00", cut.Markup);
         Assert.Contains("Chloe", cut.Markup);
 
         ClickText(cut, "View Config");
-        dialogs.WaitForAssertion(() => Assert.Contains("store credit", dialogs.Markup), Wait);
+        dialogs.WaitForAssertion(() => Assert.Contains("store credit", dialogs.Markup));
         Assert.Contains("30 days", dialogs.Markup);
 
         cut.FindAll("button[title='View Details']")[1].Click();
-        dialogs.WaitForAssertion(() => Assert.Contains("chloe@example.com", dialogs.Markup), Wait);
+        dialogs.WaitForAssertion(() => Assert.Contains("chloe@example.com", dialogs.Markup));
         Assert.Contains("02 Nov 2026 09:00", dialogs.Markup);
     }
 
@@ -167,17 +165,17 @@ public class EngagementTests : CommerceTestBase
         SeedReferral("Dan", "pending", new DateTime(2026, 12, 1, 18, 20, 0, DateTimeKind.Utc));
         SeedReferral("Eve", "pending", new DateTime(2026, 12, 2, 8, 0, 0, DateTimeKind.Utc));
         var cut = Render<ReferralManagement>();
-        cut.WaitForAssertion(() => Assert.Contains("Eve", cut.Markup), Wait);
+        cut.WaitForAssertion(() => Assert.Contains("Eve", cut.Markup));
 
         Pick(cut, "Pending");
-        cut.WaitForAssertion(() => { Assert.Contains("Eve", cut.Markup); Assert.DoesNotContain("Chloe", cut.Markup); }, Wait);
+        cut.WaitForAssertion(() => { Assert.Contains("Eve", cut.Markup); Assert.DoesNotContain("Chloe", cut.Markup); });
 
         // The picker reads the typed text through JS.
         JSInterop.Setup<string>("Radzen.getInputValue", _ => true).SetResult("01/12/2026");
         cut.Find("input[placeholder='From date']").Change("01/12/2026");
         cut.Find("input[placeholder='To date']").Change("01/12/2026");
         ClickText(cut, "Search");
-        cut.WaitForAssertion(() => { Assert.Contains("Dan", cut.Markup); Assert.DoesNotContain("Eve", cut.Markup); }, Wait);
+        cut.WaitForAssertion(() => { Assert.Contains("Dan", cut.Markup); Assert.DoesNotContain("Eve", cut.Markup); });
     }
 
     [Fact]
@@ -186,7 +184,7 @@ public class EngagementTests : CommerceTestBase
         Services.AddSingleton(sp => new CommerceConfigurationService(sp.GetRequiredService<IHttpClientFactory>()));
         var cut = Render<ReferralManagement>();
 
-        cut.WaitForAssertion(() => Assert.Contains("No referrals found", cut.Markup), Wait);
+        cut.WaitForAssertion(() => Assert.Contains("No referrals found", cut.Markup));
         ClickText(cut, "View Config");
 
         Assert.Equal(new[] { "Failed to load referrals", "Configuration not available" }, Notes);

@@ -11,9 +11,6 @@ namespace MelnoLia.Commerce.Admin.Tests;
 
 public class PaymentsTests : CommerceTestBase
 {
-    /// <summary>Each wait is generous: a Radzen grid's first render and the in-process server can be slow on a busy machine.</summary>
-    private static readonly TimeSpan Patience = TimeSpan.FromSeconds(30);
-
     private NavigationManager Nav => Services.GetRequiredService<NavigationManager>();
 
     private IEnumerable<string> Notices => Services.GetRequiredService<NotificationService>().Messages.Select(m => m.Detail);
@@ -28,13 +25,13 @@ public class PaymentsTests : CommerceTestBase
         var dialogs = Render<RadzenDialog>();
         var cut = Render<ShippingMethodManagement>();
 
-        cut.WaitForAssertion(() => Assert.Contains("Express", cut.Markup), Patience);
+        cut.WaitForAssertion(() => Assert.Contains("Express", cut.Markup));
         Assert.Contains("2-4 days", cut.Markup);
         // Not awaited: the handler waits on the confirm dialog.
         cut.FindAll("button.rz-danger")[0].Click();
-        dialogs.WaitForAssertion(() => dialogs.FindAll("button").Single(b => b.TextContent.Contains("Delete")).Click(), Patience);
+        dialogs.WaitForAssertion(() => dialogs.FindAll("button").Single(b => b.TextContent.Contains("Delete")).Click());
 
-        cut.WaitForAssertion(() => Assert.DoesNotContain("Express", cut.Markup), Patience);
+        cut.WaitForAssertion(() => Assert.DoesNotContain("Express", cut.Markup));
         Assert.Equal("Standard", Assert.Single(Store.ShippingMethods).Name);
     }
 
@@ -48,17 +45,17 @@ public class PaymentsTests : CommerceTestBase
         await cut.FindAll(".rz-numeric input")[4].ChangeAsync("3");
         await cut.Find("form").SubmitAsync(new EventArgs());
 
-        cut.WaitForAssertion(() => Assert.EndsWith("/commerce/admin/shipping", Nav.Uri), Patience);
+        cut.WaitForAssertion(() => Assert.EndsWith("/commerce/admin/shipping", Nav.Uri));
         var saved = Assert.Single(Store.ShippingMethods);
         Assert.Equal(("Courier Plus", "Evri", 5.25m, 3, true), (saved.Name, saved.Carrier, saved.BaseCost, saved.EstimatedDaysMax, saved.TrackingAvailable));
 
         var edit = Render<ShippingMethodEdit>(p => p.Add(x => x.Id, saved.Id));
-        edit.WaitForAssertion(() => Assert.Equal("Courier Plus", edit.FindAll("input.rz-textbox")[0].GetAttribute("value")), Patience);
+        edit.WaitForAssertion(() => Assert.Equal("Courier Plus", edit.FindAll("input.rz-textbox")[0].GetAttribute("value")));
         Assert.Equal("Evri", edit.FindAll("input.rz-textbox")[1].GetAttribute("value"));
         await edit.FindAll("input.rz-textbox")[1].ChangeAsync("Yodel");
         await edit.Find("form").SubmitAsync(new EventArgs());
 
-        edit.WaitForAssertion(() => Assert.Equal("Yodel", Store.ShippingMethods.Single().Carrier), Patience);
+        edit.WaitForAssertion(() => Assert.Equal("Yodel", Store.ShippingMethods.Single().Carrier));
         Assert.Equal(("Courier Plus", saved.Id), (Store.ShippingMethods[0].Name, Store.ShippingMethods[0].Id));
     }
 
@@ -69,12 +66,12 @@ public class PaymentsTests : CommerceTestBase
         await cut.FindAll("input.rz-textbox")[1].ChangeAsync("Evri");
         await cut.Find("form").SubmitAsync(new EventArgs());
 
-        cut.WaitForAssertion(() => Assert.Contains("Failed to save", Notices), Patience);
+        cut.WaitForAssertion(() => Assert.Contains("Failed to save", Notices));
         Assert.Empty(Store.ShippingMethods);
         Assert.Equal("http://localhost/", Nav.Uri);
 
         var missing = Render<ShippingMethodEdit>(p => p.Add(x => x.Id, Guid.NewGuid()));
-        missing.WaitForAssertion(() => Assert.Contains("Shipping method not found", Notices), Patience);
+        missing.WaitForAssertion(() => Assert.Contains("Shipping method not found", Notices));
         Assert.EndsWith("/commerce/admin/shipping", Nav.Uri);
     }
 
@@ -84,13 +81,13 @@ public class PaymentsTests : CommerceTestBase
         Seed(s => s.ShippingMethods.Add(Shipping("Standard")));
         var dialogs = Render<RadzenDialog>();
         var cut = Render<ShippingMethodManagement>();
-        cut.WaitForAssertion(() => Assert.Contains("Standard", cut.Markup), Patience);
+        cut.WaitForAssertion(() => Assert.Contains("Standard", cut.Markup));
         Seed(s => s.ShippingMethods.Clear());
 
         cut.Find("button.rz-danger").Click();
-        dialogs.WaitForAssertion(() => dialogs.FindAll("button").Single(b => b.TextContent.Contains("Delete")).Click(), Patience);
+        dialogs.WaitForAssertion(() => dialogs.FindAll("button").Single(b => b.TextContent.Contains("Delete")).Click());
 
-        cut.WaitForAssertion(() => Assert.Contains("Failed to delete shipping method", Notices), Patience);
+        cut.WaitForAssertion(() => Assert.Contains("Failed to delete shipping method", Notices));
         Assert.Contains("Standard", cut.Markup);
     }
 
@@ -101,9 +98,9 @@ public class PaymentsTests : CommerceTestBase
     public async Task PaymentSettings_ConfigureEscrowProvider_StoredValuesComeBackInTheDialog()
     {
         var cut = Render<PaymentSettings>();
-        cut.WaitForAssertion(() => Assert.Equal(7, cut.FindAll(".provider-card").Count), Patience);
+        cut.WaitForAssertion(() => Assert.Equal(7, cut.FindAll(".provider-card").Count));
         await Card(cut, "SilverDotPay").QuerySelector(".btn-configure")!.ClickAsync(new MouseEventArgs());
-        cut.WaitForAssertion(() => cut.Find(".config-dialog"), Patience);
+        cut.WaitForAssertion(() => cut.Find(".config-dialog"));
         string[] values = ["https://pay.example", "M-42", "key-1", "whs-1"];
         for (var i = 0; i < values.Length; i++)
             await cut.FindAll(".dialog-body input")[i].ChangeAsync(values[i]);
@@ -111,13 +108,13 @@ public class PaymentsTests : CommerceTestBase
         await cut.FindAll(".dialog-body input")[5].ChangeAsync("30");
         await cut.Find(".dialog-footer .btn-primary").ClickAsync(new MouseEventArgs());
 
-        cut.WaitForAssertion(() => Assert.Contains("CONFIGURED", Card(cut, "SilverDotPay").TextContent), Patience);
+        cut.WaitForAssertion(() => Assert.Contains("CONFIGURED", Card(cut, "SilverDotPay").TextContent));
         var stored = Store.PaymentProviders.Single(p => p.ProviderName == "silverdotpay").Config!;
         Assert.Equal("M-42", stored["MerchantId"].GetString());
         Assert.True(stored["EnableEscrow"].GetBoolean());
 
         await Card(cut, "SilverDotPay").QuerySelector(".btn-configure")!.ClickAsync(new MouseEventArgs());
-        cut.WaitForAssertion(() => Assert.Equal("https://pay.example", cut.FindAll(".dialog-body input")[0].GetAttribute("value")), Patience);
+        cut.WaitForAssertion(() => Assert.Equal("https://pay.example", cut.FindAll(".dialog-body input")[0].GetAttribute("value")));
         var inputs = cut.FindAll(".dialog-body input");
         Assert.Equal(values, inputs.Take(4).Select(i => i.GetAttribute("value")));
         Assert.True(inputs[4].HasAttribute("checked"));
@@ -134,18 +131,18 @@ public class PaymentsTests : CommerceTestBase
             s.PaymentProviders.Single(p => p.ProviderName == "stripe").Config = new() { ["PublishableKey"] = Text("pk"), ["SecretKey"] = Text("") };
         });
         var cut = Render<PaymentSettings>();
-        cut.WaitForAssertion(() => Assert.Equal(7, cut.FindAll(".provider-card").Count), Patience);
+        cut.WaitForAssertion(() => Assert.Equal(7, cut.FindAll(".provider-card").Count));
 
         await Card(cut, "PayPal").QuerySelector(".btn-test")!.ClickAsync(new MouseEventArgs());
-        cut.WaitForAssertion(() => Assert.Contains("PayPal configuration is complete", Card(cut, "PayPal").QuerySelector(".test-result.success")!.TextContent), Patience);
+        cut.WaitForAssertion(() => Assert.Contains("PayPal configuration is complete", Card(cut, "PayPal").QuerySelector(".test-result.success")!.TextContent));
         await Card(cut, "Stripe").QuerySelector(".btn-test")!.ClickAsync(new MouseEventArgs());
-        cut.WaitForAssertion(() => Assert.Contains("Stripe is missing: SecretKey", Card(cut, "Stripe").QuerySelector(".test-result.error")!.TextContent), Patience);
+        cut.WaitForAssertion(() => Assert.Contains("Stripe is missing: SecretKey", Card(cut, "Stripe").QuerySelector(".test-result.error")!.TextContent));
 
         await Card(cut, "Stripe").QuerySelector(".btn-toggle")!.ClickAsync(new MouseEventArgs());
-        cut.WaitForAssertion(() => Assert.Contains("ENABLED", Card(cut, "Stripe").TextContent), Patience);
+        cut.WaitForAssertion(() => Assert.Contains("ENABLED", Card(cut, "Stripe").TextContent));
         Assert.True(Store.PaymentProviders.Single(p => p.ProviderName == "stripe").IsEnabled);
         await Card(cut, "Stripe").QuerySelector(".btn-toggle")!.ClickAsync(new MouseEventArgs());
-        cut.WaitForAssertion(() => Assert.DoesNotContain("ENABLED", Card(cut, "Stripe").TextContent), Patience);
+        cut.WaitForAssertion(() => Assert.DoesNotContain("ENABLED", Card(cut, "Stripe").TextContent));
         Assert.False(Store.PaymentProviders.Single(p => p.ProviderName == "stripe").IsEnabled);
     }
 
@@ -154,7 +151,7 @@ public class PaymentsTests : CommerceTestBase
     {
         Seed(s => s.PaymentMethods.Add(new PaymentMethod { Id = Guid.NewGuid(), Name = "Card", Code = "card", IsEnabled = true, IsDefault = true, SortOrder = 1 }));
         var cut = Render<PaymentMethodManagement>();
-        cut.WaitForAssertion(() => Assert.Single(cut.FindAll(".payment-card")), Patience);
+        cut.WaitForAssertion(() => Assert.Single(cut.FindAll(".payment-card")));
 
         await cut.Find(".page-header .btn-primary").ClickAsync(new MouseEventArgs());
         await cut.FindAll(".dialog-body input")[0].ChangeAsync("Cash on Delivery");
@@ -162,7 +159,7 @@ public class PaymentsTests : CommerceTestBase
         await cut.Find(".dialog-body select").ChangeAsync("2");
         await cut.FindAll(".dialog-body input[type=checkbox]")[1].ChangeAsync(true);
         await cut.Find(".dialog-footer .btn-primary").ClickAsync(new MouseEventArgs());
-        cut.WaitForAssertion(() => Assert.Equal(2, cut.FindAll(".payment-card").Count), Patience);
+        cut.WaitForAssertion(() => Assert.Equal(2, cut.FindAll(".payment-card").Count));
         var cod = Store.PaymentMethods.Single(m => m.Code == "cod");
         Assert.Equal((2, 2, true), (cod.Type, cod.SortOrder, cod.IsDefault));
         Assert.False(Store.PaymentMethods.Single(m => m.Code == "card").IsDefault);
@@ -171,14 +168,14 @@ public class PaymentsTests : CommerceTestBase
         Assert.Equal("Cash on Delivery", cut.FindAll(".dialog-body input")[0].GetAttribute("value"));
         await cut.FindAll(".dialog-body input")[0].ChangeAsync("Cash");
         await cut.Find(".dialog-footer .btn-primary").ClickAsync(new MouseEventArgs());
-        cut.WaitForAssertion(() => Assert.Equal("Cash", cut.FindAll(".payment-card h3")[1].TextContent), Patience);
+        cut.WaitForAssertion(() => Assert.Equal("Cash", cut.FindAll(".payment-card h3")[1].TextContent));
 
         await cut.FindAll(".payment-card")[1].QuerySelector("[title=Disable]")!.ClickAsync(new MouseEventArgs());
-        cut.WaitForAssertion(() => Assert.Contains("Disabled", cut.FindAll(".payment-card")[1].TextContent), Patience);
+        cut.WaitForAssertion(() => Assert.Contains("Disabled", cut.FindAll(".payment-card")[1].TextContent));
         Assert.False(Store.PaymentMethods.Single(m => m.Code == "cod").IsEnabled);
 
         await cut.FindAll(".payment-card")[1].QuerySelector("[title=Delete]")!.ClickAsync(new MouseEventArgs());
-        cut.WaitForAssertion(() => Assert.Single(cut.FindAll(".payment-card")), Patience);
+        cut.WaitForAssertion(() => Assert.Single(cut.FindAll(".payment-card")));
         Assert.Equal("card", Assert.Single(Store.PaymentMethods).Code);
     }
 
@@ -186,13 +183,13 @@ public class PaymentsTests : CommerceTestBase
     public async Task PaymentMethods_SaveWithEmptyName_ShowsTheServersMessageAndKeepsTheDialog()
     {
         var cut = Render<PaymentMethodManagement>();
-        cut.WaitForAssertion(() => cut.Find(".payment-methods-grid"), Patience);
+        cut.WaitForAssertion(() => cut.Find(".payment-methods-grid"));
 
         await cut.Find(".page-header .btn-primary").ClickAsync(new MouseEventArgs());
         await cut.FindAll(".dialog-body input")[1].ChangeAsync("cod");
         await cut.Find(".dialog-footer .btn-primary").ClickAsync(new MouseEventArgs());
 
-        cut.WaitForAssertion(() => Assert.Contains("Failed to save: Name is required", cut.Markup), Patience);
+        cut.WaitForAssertion(() => Assert.Contains("Failed to save: Name is required", cut.Markup));
         Assert.Equal("cod", cut.FindAll(".dialog-body input")[1].GetAttribute("value"));
         Assert.Empty(Store.PaymentMethods);
     }
@@ -205,8 +202,8 @@ public class PaymentsTests : CommerceTestBase
         var settings = Render<PaymentSettings>();
         var methods = Render<PaymentMethodManagement>();
 
-        settings.WaitForAssertion(() => Assert.Equal(7, settings.FindAll(".provider-card").Count), Patience);
+        settings.WaitForAssertion(() => Assert.Equal(7, settings.FindAll(".provider-card").Count));
         Assert.Equal(3, settings.FindAll(".badge-enabled").Count);
-        methods.WaitForAssertion(() => Assert.Contains("Failed to load payment methods", methods.Find(".error-state").TextContent), Patience);
+        methods.WaitForAssertion(() => Assert.Contains("Failed to load payment methods", methods.Find(".error-state").TextContent));
     }
 }

@@ -6,9 +6,6 @@ namespace MelnoLia.Commerce.Admin.Tests;
 
 public class ProcurementTests : CommerceTestBase
 {
-    /// <summary>Loads go over HTTP to the in-process server; a busy machine needs more than the default second.</summary>
-    private static readonly TimeSpan Wait = TimeSpan.FromSeconds(15);
-
     /// <summary>Clicks the first button showing the text and waits for its handler to finish.</summary>
     private static Task Click(IRenderedComponent<Procurement> cut, string text) =>
         cut.FindAll("button").First(b => b.TextContent.Contains(text)).ClickAsync(new());
@@ -23,27 +20,27 @@ public class ProcurementTests : CommerceTestBase
     public async Task Suppliers_AddEditDeactivateAndActivate()
     {
         var cut = Render<Procurement>();
-        cut.WaitForAssertion(() => Assert.Contains("No suppliers yet", cut.Markup), Wait);
+        cut.WaitForAssertion(() => Assert.Contains("No suppliers yet", cut.Markup));
 
         await Click(cut, "Add Supplier");
         Input(cut, "Acme Supplies Ltd").Change("Bolt & Nut Co");
         Input(cut, "ACME").Change("BNC");
         Input(cut, "orders@supplier.example").Change("buy@bolt.example");
         await Click(cut, "Save Supplier");
-        cut.WaitForAssertion(() => Assert.Contains("Bolt & Nut Co", cut.Find(".supplier-card").TextContent), Wait);
+        cut.WaitForAssertion(() => Assert.Contains("Bolt & Nut Co", cut.Find(".supplier-card").TextContent));
 
         await cut.Find("button[title=Edit]").ClickAsync(new());
         Input(cut, "Acme Supplies Ltd").Change("Bolt and Nut Co");
         await Click(cut, "Save Supplier");
-        cut.WaitForAssertion(() => Assert.Contains("Bolt and Nut Co", cut.Find(".supplier-card").TextContent), Wait);
+        cut.WaitForAssertion(() => Assert.Contains("Bolt and Nut Co", cut.Find(".supplier-card").TextContent));
         var saved = Assert.Single(Store.Suppliers);
         Assert.Equal(("BNC", "buy@bolt.example", true), (saved.Code, saved.Email, saved.IsActive));
 
         await cut.Find("button[title=Deactivate]").ClickAsync(new());
-        cut.WaitForAssertion(() => Assert.Contains("Inactive", cut.Find(".supplier-card .status-badge").TextContent), Wait);
+        cut.WaitForAssertion(() => Assert.Contains("Inactive", cut.Find(".supplier-card .status-badge").TextContent));
         Assert.False(Store.Suppliers[0].IsActive);
         await cut.Find("button[title=Activate]").ClickAsync(new());
-        cut.WaitForAssertion(() => Assert.Equal("Active", cut.Find(".supplier-card .status-badge").TextContent), Wait);
+        cut.WaitForAssertion(() => Assert.Equal("Active", cut.Find(".supplier-card .status-badge").TextContent));
         Assert.True(Store.Suppliers[0].IsActive);
     }
 
@@ -52,7 +49,7 @@ public class ProcurementTests : CommerceTestBase
     {
         SeedSupplier("s1", "Acme Tools", leadTimeDays: 5);
         var cut = Render<Procurement>();
-        cut.WaitForAssertion(() => Assert.Contains("Acme Tools", cut.Markup), Wait);
+        cut.WaitForAssertion(() => Assert.Contains("Acme Tools", cut.Markup));
 
         await Click(cut, "Purchase Orders");
         await Click(cut, "Create Purchase Order");
@@ -68,7 +65,7 @@ public class ProcurementTests : CommerceTestBase
         cut.FindAll(".dialog input[type=number]")[3].Change("1.50");
         await cut.Find(".dialog-footer .btn-primary").ClickAsync(new());
 
-        cut.WaitForAssertion(() => Assert.Contains("PO-0001", cut.Find(".orders-table").TextContent), Wait);
+        cut.WaitForAssertion(() => Assert.Contains("PO-0001", cut.Find(".orders-table").TextContent));
         var row = cut.Find(".orders-table tbody tr").TextContent;
         Assert.Contains("Acme Tools", row);
         Assert.Contains("2 items", row);
@@ -79,7 +76,7 @@ public class ProcurementTests : CommerceTestBase
         foreach (var (action, label) in new[] { ("Submit for Approval", "Pending"), ("Approve", "Approved"), ("Mark as Ordered", "Ordered") })
         {
             await cut.Find($"button[title='{action}']").ClickAsync(new());
-            cut.WaitForAssertion(() => Assert.Equal(label, cut.Find(".orders-table .status-badge").TextContent), Wait);
+            cut.WaitForAssertion(() => Assert.Equal(label, cut.Find(".orders-table .status-badge").TextContent));
         }
         Assert.Equal("ordered", Store.PurchaseOrders[0].Status);
 
@@ -105,18 +102,18 @@ public class ProcurementTests : CommerceTestBase
             });
         });
         var cut = Render<Procurement>();
-        cut.WaitForAssertion(() => Assert.DoesNotContain("Loading", cut.Markup), Wait);
+        cut.WaitForAssertion(() => Assert.DoesNotContain("Loading", cut.Markup));
 
         await Click(cut, "Receiving");
         await Click(cut, "Receive Items");
         Assert.True(cut.Find(".dialog-footer .btn-primary").HasAttribute("disabled"));
         cut.FindAll(".dialog input[type=number]")[0].Change("4");
         await cut.Find(".dialog-footer .btn-primary").ClickAsync(new());
-        cut.WaitForAssertion(() => Assert.Equal("partially_received", Store.PurchaseOrders[0].Status), Wait);
+        cut.WaitForAssertion(() => Assert.Equal("partially_received", Store.PurchaseOrders[0].Status));
         Assert.Equal(6, Store.Products[0].StockQuantity);
 
         var reloaded = Render<Procurement>();
-        reloaded.WaitForAssertion(() => Assert.DoesNotContain("Loading", reloaded.Markup), Wait);
+        reloaded.WaitForAssertion(() => Assert.DoesNotContain("Loading", reloaded.Markup));
         await Click(reloaded, "Receiving");
         Assert.Contains("4 / 10", reloaded.Find(".receiving-items").TextContent);
         Assert.Equal("Partial", reloaded.Find(".receiving-card .status-badge").TextContent);
@@ -125,7 +122,7 @@ public class ProcurementTests : CommerceTestBase
         reloaded.FindAll(".dialog input[type=number]")[0].Change("6");
         reloaded.FindAll(".dialog input[type=number]")[1].Change("4");
         await reloaded.Find(".dialog-footer .btn-primary").ClickAsync(new());
-        reloaded.WaitForAssertion(() => Assert.Contains("No items awaiting receipt", reloaded.Markup), Wait);
+        reloaded.WaitForAssertion(() => Assert.Contains("No items awaiting receipt", reloaded.Markup));
         Assert.Equal("received", Store.PurchaseOrders[0].Status);
         Assert.Equal(new[] { 12, 5 }, Store.Products.Select(p => p.StockQuantity));
     }
@@ -135,7 +132,7 @@ public class ProcurementTests : CommerceTestBase
     {
         SeedSupplier("s1", "Acme Tools");
         var cut = Render<Procurement>();
-        cut.WaitForAssertion(() => Assert.Contains("Acme Tools", cut.Markup), Wait);
+        cut.WaitForAssertion(() => Assert.Contains("Acme Tools", cut.Markup));
 
         await Click(cut, "Add Supplier");
         Input(cut, "Acme Supplies Ltd").Change("Second Acme");
@@ -146,7 +143,7 @@ public class ProcurementTests : CommerceTestBase
 
         Input(cut, "ACME").Change("ACM");
         await Click(cut, "Save Supplier");
-        cut.WaitForAssertion(() => Assert.Contains("Failed to save supplier. Please try again.", cut.Find(".error-banner").TextContent), Wait);
+        cut.WaitForAssertion(() => Assert.Contains("Failed to save supplier. Please try again.", cut.Find(".error-banner").TextContent));
         Assert.Single(Store.Suppliers);
         Assert.NotEmpty(cut.FindAll(".dialog"));
     }
@@ -157,7 +154,7 @@ public class ProcurementTests : CommerceTestBase
         SeedSupplier("s1", "Acme Tools");
         SeedSupplier("s2", "Old Traders", active: false);
         var cut = Render<Procurement>();
-        cut.WaitForAssertion(() => Assert.Equal(2, cut.FindAll(".supplier-card").Count), Wait);
+        cut.WaitForAssertion(() => Assert.Equal(2, cut.FindAll(".supplier-card").Count));
 
         await Click(cut, "Purchase Orders");
         await Click(cut, "Create Purchase Order");
@@ -177,6 +174,6 @@ public class ProcurementTests : CommerceTestBase
 
         var cut = Render<Procurement>();
 
-        cut.WaitForAssertion(() => Assert.Contains("Failed to load data: The Commerce API URL is not configured", cut.Find(".error-banner").TextContent), Wait);
+        cut.WaitForAssertion(() => Assert.Contains("Failed to load data: The Commerce API URL is not configured", cut.Find(".error-banner").TextContent));
     }
 }

@@ -10,8 +10,6 @@ public class ShellTests : CommerceTestBase
 {
     private NavigationManager Navigation => Services.GetRequiredService<NavigationManager>();
 
-    private CommerceConfigurationService Config => Services.GetRequiredService<CommerceConfigurationService>();
-
     private static Order NewOrder(string number, string status, decimal total, DateTime createdAt) => new()
     {
         Id = Guid.NewGuid(), OrderNumber = number, CustomerName = "Dana Price", Status = status, Total = total, CreatedAt = createdAt,
