@@ -4,6 +4,7 @@ using Microsoft.AspNetCore.Components.Web;
 using Microsoft.AspNetCore.Authorization;
 using MelnoLia.Commerce.Admin.Components;
 using System.Net.Http.Json;
+using Radzen;
 
 namespace MelnoLia.Commerce.Admin.Pages;
 
@@ -16,6 +17,7 @@ namespace MelnoLia.Commerce.Admin.Pages;
 public class AdminDashboard : ComponentBase
 {
     [Inject] private IHttpClientFactory HttpClientFactory { get; set; } = default!;
+    [Inject] private NotificationService NotificationService { get; set; } = default!;
     
     /// <summary>
     /// All fields start as empty objects, so the render methods never see null, even before the
@@ -486,28 +488,18 @@ public class AdminDashboard : ComponentBase
             // paths depend on its base address.
             using var http = HttpClientFactory.CreateClient("LocalApi");
             
-            // Each request has its own try/catch, so one failing endpoint falls back to sample
-            // data only for its own section. The others still load live data.
+            // Each request has its own try/catch, so one failing endpoint empties only its own
+            // section and says so. The others still load live data.
             try
             {
                 var stats = await http.GetFromJsonAsync<DashboardStats>("/api/dashboard/stats");
-                // A JSON null body gives empty stats rather than the sample figures. Only an
-                // exception triggers the sample data.
+                // A JSON null body gives empty stats.
                 _stats = stats ?? new DashboardStats();
             }
-            catch
+            catch (Exception ex)
             {
-                // Demo data
-                _stats = new DashboardStats
-                {
-                    TodayOrders = 12,
-                    OrdersTrend = 8,
-                    TodayRevenue = 1847.50m,
-                    RevenueTrend = 15,
-                    NewCustomers = 5,
-                    CustomersTrend = -3,
-                    PendingOrders = 4
-                };
+                _stats = new DashboardStats();
+                NotificationService.Notify(NotificationSeverity.Error, "Error", $"Failed to load dashboard figures: {ex.Message}");
             }
             
             try
@@ -517,18 +509,11 @@ public class AdminDashboard : ComponentBase
                 // A null body yields an empty list, which renders the "No recent orders" state.
                 _recentOrders = orders ?? new List<RecentOrder>();
             }
-            catch
+            catch (Exception ex)
             {
-                // The sample orders are used only when the request throws, for example when the
-                // service is unreachable or the JSON is invalid.
-                _recentOrders = new List<RecentOrder>
-                {
-                    new() { OrderNumber = "ORD-1012", CustomerName = "John Smith", Total = 149.99m, Status = "Pending" },
-                    new() { OrderNumber = "ORD-1011", CustomerName = "Sarah Connor", Total = 89.50m, Status = "Processing" },
-                    new() { OrderNumber = "ORD-1010", CustomerName = "Mike Johnson", Total = 250.00m, Status = "Completed" },
-                    new() { OrderNumber = "ORD-1009", CustomerName = "Emily Brown", Total = 175.25m, Status = "Completed" },
-                    new() { OrderNumber = "ORD-1008", CustomerName = "David Lee", Total = 320.00m, Status = "Completed" },
-                };
+                // Thrown when the service is unreachable, answers an error or sends invalid JSON.
+                _recentOrders = new List<RecentOrder>();
+                NotificationService.Notify(NotificationSeverity.Error, "Error", $"Failed to load recent orders: {ex.Message}");
             }
             
             try
@@ -538,16 +523,10 @@ public class AdminDashboard : ComponentBase
                 // stocked".
                 _lowStockItems = items ?? new List<LowStockItem>();
             }
-            catch
+            catch (Exception ex)
             {
-                // The sample data includes one item with zero stock, so the out-of-stock styling
-                // appears in sample mode.
-                _lowStockItems = new List<LowStockItem>
-                {
-                    new() { Name = "Wireless Mouse", Sku = "WM-001", Stock = 3 },
-                    new() { Name = "USB-C Cable", Sku = "UC-002", Stock = 0 },
-                    new() { Name = "Keyboard Pro", Sku = "KB-003", Stock = 5 },
-                };
+                _lowStockItems = new List<LowStockItem>();
+                NotificationService.Notify(NotificationSeverity.Error, "Error", $"Failed to load low stock items: {ex.Message}");
             }
             
             try
@@ -560,21 +539,15 @@ public class AdminDashboard : ComponentBase
                 if (summary?.UnmatchedCount > 0)
                 {
                     // A second request is made only after the count check. Neither request's
-                    // failure is distinguished: either one throwing switches to the sample
-                    // payments.
+                    // failure is distinguished: either one throwing empties the list and says so.
                     var txs = await http.GetFromJsonAsync<List<UnmatchedPayment>>("/api/bankreconciliation/transactions?status=0");
                     _unmatchedPayments = txs ?? new List<UnmatchedPayment>();
                 }
             }
-            catch
+            catch (Exception ex)
             {
-                // The sample dates are relative to the current UTC time, so they always appear as
-                // recent days.
-                _unmatchedPayments = new List<UnmatchedPayment>
-                {
-                    new() { Description = "Online payment", Amount = 89.50m, Date = DateTime.UtcNow.AddDays(-3) },
-                    new() { Description = "BACS payment received", Amount = 250.00m, Date = DateTime.UtcNow.AddDays(-2) },
-                };
+                _unmatchedPayments = new List<UnmatchedPayment>();
+                NotificationService.Notify(NotificationSeverity.Error, "Error", $"Failed to load unmatched payments: {ex.Message}");
             }
         }
         finally

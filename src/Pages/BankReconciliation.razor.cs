@@ -4,6 +4,8 @@ using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using System.Net.Http.Json;
+using System.Text.RegularExpressions;
+using Radzen;
 
 namespace MelnoLia.Commerce.Admin.Pages;
 
@@ -41,6 +43,7 @@ public class BankReconciliation : ComponentBase
     private BankAccountModel _accountForm = new();
 
     [Inject] private IHttpClientFactory HttpClientFactory { get; set; }
+    [Inject] private NotificationService NotificationService { get; set; }
 
     /// <summary>
     /// Hand-built render tree. Each sequence number must stay unique and fixed at its call site,
@@ -1093,7 +1096,7 @@ public class BankReconciliation : ComponentBase
     /// <summary>
     /// Reloads accounts and summary, then transactions, in that order, because transactions are
     /// filtered by the account chosen here. The spinner shows for the whole call. Any failure is
-    /// written to the console and leaves whatever lists were already loaded.
+    /// shown as an error notice and leaves whatever lists were already loaded.
     /// </summary>
     private async Task LoadDataAsync()
     {
@@ -1116,13 +1119,13 @@ public class BankReconciliation : ComponentBase
                 _selectedAccountId = _accounts.FirstOrDefault(a => a.IsDefault)?.Id ?? _accounts.First().Id;
             }
 
-            // LoadTransactionsAsync has its own empty catch, so a transactions failure never
-            // reaches the catch below and the table just keeps its old rows.
+            // LoadTransactionsAsync has its own catch, so a transactions failure never reaches the
+            // catch below.
             await LoadTransactionsAsync();
         }
         catch (Exception ex)
         {
-            Console.WriteLine($"Error loading data: {ex.Message}");
+            NotificationService.Notify(NotificationSeverity.Error, "Error", $"Failed to load bank data: {ex.Message}");
         }
         finally
         {
@@ -1156,10 +1159,14 @@ public class BankReconciliation : ComponentBase
 
             var transactions = await http.GetFromJsonAsync<List<TransactionModel>>(url);
             // A null JSON body becomes an empty list, which shows the "No transactions found" row.
-            // Errors are swallowed, so the previous rows stay on screen.
             _transactions = transactions ?? new List<TransactionModel>();
         }
-        catch { }
+        catch (Exception ex)
+        {
+            // The previous account's or filter's rows are not left on screen as if current.
+            _transactions = new List<TransactionModel>();
+            NotificationService.Notify(NotificationSeverity.Error, "Error", $"Failed to load transactions: {ex.Message}");
+        }
     }
 
     private async Task SelectAccount(string accountId)
@@ -1216,21 +1223,24 @@ public class BankReconciliation : ComponentBase
         try
         {
             using var http = HttpClientFactory.CreateClient("LocalApi");
-            // The HTTP status is not checked, so a 4xx or 5xx reply still reloads the data and
-            // closes the dialog as if the match had worked. Only an exception, such as a network
-            // failure, skips both and leaves the dialog open.
-            await http.PostAsJsonAsync($"/api/bankreconciliation/transactions/{_matchingTransaction.Id}/match", new
+            // A 4xx or 5xx reply throws like a network failure: both skip the reload, leave the
+            // dialog open and say why.
+            var response = await http.PostAsJsonAsync($"/api/bankreconciliation/transactions/{_matchingTransaction.Id}/match", new
             {
                 OrderId = _matchOrderId,
                 Notes = _matchNotes
             });
+            response.EnsureSuccessStatusCode();
 
             // Reloading before closing means the dialog stays up over the spinner until fresh data
             // arrives.
             await LoadDataAsync();
             CloseMatchDialog();
         }
-        catch { }
+        catch (Exception ex)
+        {
+            NotificationService.Notify(NotificationSeverity.Error, "Error", $"Failed to match transaction: {ex.Message}");
+        }
     }
 
     private async Task ExcludeTransaction(TransactionModel tx)
@@ -1240,10 +1250,13 @@ public class BankReconciliation : ComponentBase
             using var http = HttpClientFactory.CreateClient("LocalApi");
             // Always sends the fixed reason text. On the Excluded row that text is shown as the
             // note, cut to 20 characters.
-            await http.PostAsJsonAsync($"/api/bankreconciliation/transactions/{tx.Id}/exclude", new { Reason = "Excluded by user" });
+            (await http.PostAsJsonAsync($"/api/bankreconciliation/transactions/{tx.Id}/exclude", new { Reason = "Excluded by user" })).EnsureSuccessStatusCode();
             await LoadDataAsync();
         }
-        catch { }
+        catch (Exception ex)
+        {
+            NotificationService.Notify(NotificationSeverity.Error, "Error", $"Failed to exclude transaction: {ex.Message}");
+        }
     }
 
     private async Task UnmatchTransaction(TransactionModel tx)
@@ -1253,10 +1266,13 @@ public class BankReconciliation : ComponentBase
             using var http = HttpClientFactory.CreateClient("LocalApi");
             // The same unmatch endpoint serves both Unmatch on matched rows and Restore on
             // excluded rows.
-            await http.PostAsync($"/api/bankreconciliation/transactions/{tx.Id}/unmatch", null);
+            (await http.PostAsync($"/api/bankreconciliation/transactions/{tx.Id}/unmatch", null)).EnsureSuccessStatusCode();
             await LoadDataAsync();
         }
-        catch { }
+        catch (Exception ex)
+        {
+            NotificationService.Notify(NotificationSeverity.Error, "Error", $"Failed to update transaction: {ex.Message}");
+        }
     }
 
     private void ShowImportDialog()
@@ -1305,10 +1321,9 @@ public class BankReconciliation : ComponentBase
             var lines = content.Split('\n', StringSplitOptions.RemoveEmptyEntries).Skip(1); // Skip header
             foreach (var line in lines)
             {
-                // A plain comma split does not honour CSV quoting, so a quoted description
-                // containing a comma shifts the amount into a later column. Quotes are only
-                // trimmed from the ends of each field after the split.
-                var parts = line.Split(',');
+                // Splits only on commas outside double quotes, so a quoted description may hold a
+                // comma. Quotes are then trimmed from the ends of each field.
+                var parts = Regex.Split(line, ",(?=(?:[^\"]*\"[^\"]*\")*[^\"]*$)");
                 // Rows with fewer than three fields are skipped silently rather than reported, so
                 // the preview count can be lower than the number of data lines.
                 if (parts.Length >= 3)
@@ -1335,21 +1350,27 @@ public class BankReconciliation : ComponentBase
 
     /// <summary>
     /// Posts the previewed rows with the chosen account and date format; the local API adds them
-    /// as unmatched transactions. Then closes the dialog and reloads the data.
+    /// as unmatched transactions. Then closes the dialog and reloads the data; a refused or failed
+    /// import keeps the dialog open with the error.
     /// </summary>
     private async Task ImportTransactions()
     {
         try
         {
             using var http = HttpClientFactory.CreateClient("LocalApi");
-            await http.PostAsJsonAsync("/api/bankreconciliation/import", new
+            var response = await http.PostAsJsonAsync("/api/bankreconciliation/import", new
             {
                 AccountId = _importAccountId,
                 DateFormat = _importDateFormat,
                 Rows = _importPreview
             });
+            response.EnsureSuccessStatusCode();
         }
-        catch { }
+        catch (Exception ex)
+        {
+            _importError = "Import failed: " + ex.Message;
+            return;
+        }
 
         _showImportDialog = false;
         await LoadDataAsync();
@@ -1378,8 +1399,16 @@ public class BankReconciliation : ComponentBase
     {
         if (_editingAccount == null)
         {
-            using var http = HttpClientFactory.CreateClient("LocalApi");
-            await http.PostAsJsonAsync("/api/bankreconciliation/accounts", _accountForm);
+            try
+            {
+                using var http = HttpClientFactory.CreateClient("LocalApi");
+                (await http.PostAsJsonAsync("/api/bankreconciliation/accounts", _accountForm)).EnsureSuccessStatusCode();
+            }
+            catch (Exception ex)
+            {
+                NotificationService.Notify(NotificationSeverity.Error, "Error", $"Failed to save account: {ex.Message}");
+                return;
+            }
         }
         else
         {

@@ -68,10 +68,10 @@ public partial class CustomerDetails : ComponentBase
         {
             orders = await ApiClient.GetCustomerOrdersAsync(Id);
         }
-        catch
+        catch (Exception ex)
         {
-            // A failed order load is silent and shows "No orders found" rather than an error.
             orders = new List<Order>();
+            NotificationService.Notify(NotificationSeverity.Error, "Error", $"Failed to load orders: {ex.Message}");
         }
         finally
         {

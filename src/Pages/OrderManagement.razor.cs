@@ -691,9 +691,9 @@ namespace MelnoLia.Commerce.Admin.Pages
             builder.OpenElement(376, "button");
             builder.AddAttribute(377, "class", "btn-primary");
             builder.AddAttribute(378, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, CreateManualOrder));
-            // The button stays disabled until CanCreateOrder passes. It is re-evaluated on every
-            // render, which happens after each onchange.
-            builder.AddAttribute(379, "disabled", !CanCreateOrder());
+            // The button stays disabled until CanCreateOrder passes, and while an order is being
+            // created. It is re-evaluated on every render, which happens after each onchange.
+            builder.AddAttribute(379, "disabled", _isCreatingOrder || !CanCreateOrder());
             builder.AddContent(380, "Create Order");
             builder.CloseElement();
             builder.CloseElement();
@@ -851,6 +851,8 @@ namespace MelnoLia.Commerce.Admin.Pages
 
         private async Task CreateManualOrder()
         {
+            // A click that reached the server before the disabled button did creates nothing.
+            if (_isCreatingOrder) return;
             _isCreatingOrder = true;
             try
             {

@@ -1530,9 +1530,10 @@ public class Procurement : ComponentBase
     /// <summary>
     /// Status is taken from the server's reply, not from newStatus. A null reply changes nothing
     /// and shows no message. Exceptions go to the banner and are not rethrown. The order's items go
-    /// with the status, so the server keeps the quantities that ConfirmReceiving has raised.
+    /// with the status, so the server keeps the quantities that ConfirmReceiving has raised. The
+    /// answer says whether the server took the change.
     /// </summary>
-    private async Task UpdatePOStatus(PurchaseOrder po, string newStatus)
+    private async Task<bool> UpdatePOStatus(PurchaseOrder po, string newStatus)
     {
         try
         {
@@ -1541,12 +1542,14 @@ public class Procurement : ComponentBase
             {
                 po.Status = result.Status;
                 StateHasChanged();
+                return true;
             }
         }
         catch (Exception ex)
         {
             _errorMessage = $"Error updating PO status: {ex.Message}";
         }
+        return false;
     }
 
     /// <summary>
@@ -1627,18 +1630,34 @@ public class Procurement : ComponentBase
             // The order becomes received only when every row is done. If at least one row has
             // anything received, it becomes partially_received. Otherwise no status call is made
             // and the order keeps its current status.
+            var saved = true;
             if (allReceived)
             {
-                await UpdatePOStatus(_receivingPO, "received");
+                saved = await UpdatePOStatus(_receivingPO, "received");
             }
             else if (anyReceived)
             {
-                await UpdatePOStatus(_receivingPO, "partially_received");
+                saved = await UpdatePOStatus(_receivingPO, "partially_received");
             }
 
-            // This runs even when the status update failed. UpdatePOStatus catches its own
-            // exceptions and puts them in the banner, so no exception reaches the catch below.
-            // That catch only sees failures from the quantity loop and the All/Any checks.
+            // When the server kept nothing, the quantities go back to what it holds and the
+            // dialog stays open with the typed quantities. UpdatePOStatus catches its own
+            // exceptions, so the catch below only sees failures from the loops and the All/Any
+            // checks.
+            if (!saved)
+            {
+                foreach (var item in _receivingItems.Where(i => i.ReceiveNow > 0))
+                {
+                    var poItem = _receivingPO.Items.FirstOrDefault(i => i.Id == item.ItemId);
+                    if (poItem != null)
+                    {
+                        poItem.QuantityReceived -= item.ReceiveNow;
+                    }
+                }
+                _errorMessage = "Failed to record receipt";
+                return;
+            }
+
             CloseReceivingDialog();
         }
         catch (Exception ex)

@@ -15,9 +15,13 @@ namespace MelnoLia.Commerce.Admin.Pages
         private bool _isLoading = true;
         private bool _isSaving = false;
         private string? _successMessage;
+        private bool _loadFailed;
 
         [Microsoft.AspNetCore.Components.Inject]
         private System.Net.Http.IHttpClientFactory HttpClientFactory { get; set; } = null!;
+
+        [Microsoft.AspNetCore.Components.Inject]
+        private Radzen.NotificationService NotificationService { get; set; } = null!;
 
         protected override void BuildRenderTree(RenderTreeBuilder builder)
         {
@@ -108,8 +112,9 @@ namespace MelnoLia.Commerce.Admin.Pages
                 // calling StateHasChanged.
                 builder.AddAttribute(22, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, SaveSettings));
                 // Disabling the button while a save is running stops a second PUT from overlapping
-                // the first.
-                builder.AddAttribute(23, "disabled", _isSaving);
+                // the first; after a failed load it stops the defaults from overwriting the stored
+                // settings.
+                builder.AddAttribute(23, "disabled", _isSaving || _loadFailed);
                 if (_isSaving)
                 {
                     builder.AddMarkupContent(24, "<span class=\"spinner-sm\"></span>");
@@ -328,9 +333,11 @@ namespace MelnoLia.Commerce.Admin.Pages
                 // defaults.
                 _settings = result ?? new StoreSettingsModel();
             }
-            catch
+            catch (Exception ex)
             {
-                // Keep defaults
+                // The form keeps its defaults, but they may not be saved over the stored settings.
+                _loadFailed = true;
+                NotificationService.Notify(Radzen.NotificationSeverity.Error, "Error", $"Failed to load settings: {ex.Message}");
             }
             finally { _isLoading = false; }
         }
@@ -350,9 +357,9 @@ namespace MelnoLia.Commerce.Admin.Pages
                 response.EnsureSuccessStatusCode();
                 _successMessage = "Settings saved successfully!";
             }
-            catch
+            catch (Exception ex)
             {
-                // Silent fail
+                NotificationService.Notify(Radzen.NotificationSeverity.Error, "Error", $"Failed to save settings: {ex.Message}");
             }
             finally { _isSaving = false; }
         }

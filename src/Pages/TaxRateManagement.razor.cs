@@ -4,6 +4,7 @@ using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using System.Globalization;
 using System.Net.Http.Json;
+using Radzen;
 
 namespace MelnoLia.Commerce.Admin.Pages;
 
@@ -13,6 +14,9 @@ public class TaxRateManagement : ComponentBase
 {
     [Inject]
     private IHttpClientFactory HttpClientFactory { get; set; } = null!;
+
+    [Inject]
+    private NotificationService NotificationService { get; set; } = null!;
 
     private List<TaxRateModel> _taxRates = [];
     private bool _isLoading = true;
@@ -330,7 +334,10 @@ public class TaxRateManagement : ComponentBase
             var taxRates = await http.GetFromJsonAsync<List<TaxRateModel>>("/api/taxrates");
             _taxRates = taxRates ?? [];
         }
-        catch { }
+        catch (Exception ex)
+        {
+            NotificationService.Notify(NotificationSeverity.Error, "Error", $"Failed to load tax rates: {ex.Message}");
+        }
         finally { _isLoading = false; }
     }
 
@@ -377,31 +384,48 @@ public class TaxRateManagement : ComponentBase
 
     private async Task SaveRate()
     {
-        // Clients come from the named "LocalApi" registration, so the relative "/api/taxrates"
-        // paths resolve against that client's base address.
-        using var http = HttpClientFactory.CreateClient("LocalApi");
-        
-        // Whether this is a POST or a PUT depends only on _editingRate. The PUT targets the Id
-        // copied into the form, not the Id of the original row.
-        if (_editingRate == null)
-            await http.PostAsJsonAsync("/api/taxrates", _formModel);
-        else
-            await http.PutAsJsonAsync($"/api/taxrates/{_formModel.Id}", _formModel);
-        
-        // Reloading before closing means that when the dialog disappears, the table already
-        // reflects whatever the service now holds, including changes the service made to the
-        // default flags.
-        await LoadDataAsync();
-        CloseDialog();
+        try
+        {
+            // Clients come from the named "LocalApi" registration, so the relative "/api/taxrates"
+            // paths resolve against that client's base address.
+            using var http = HttpClientFactory.CreateClient("LocalApi");
+
+            // Whether this is a POST or a PUT depends only on _editingRate. The PUT targets the Id
+            // copied into the form, not the Id of the original row.
+            HttpResponseMessage response;
+            if (_editingRate == null)
+                response = await http.PostAsJsonAsync("/api/taxrates", _formModel);
+            else
+                response = await http.PutAsJsonAsync($"/api/taxrates/{_formModel.Id}", _formModel);
+            // A refused save throws, so the dialog stays open with the edits and says why.
+            response.EnsureSuccessStatusCode();
+
+            // Reloading before closing means that when the dialog disappears, the table already
+            // reflects whatever the service now holds, including changes the service made to the
+            // default flags.
+            await LoadDataAsync();
+            CloseDialog();
+        }
+        catch (Exception ex)
+        {
+            NotificationService.Notify(NotificationSeverity.Error, "Error", $"Failed to save tax rate: {ex.Message}");
+        }
     }
 
     private async Task DeleteRate(TaxRateModel rate)
     {
-        using var http = HttpClientFactory.CreateClient("LocalApi");
-        // The row is removed only by the reload that follows, so if the DELETE fails the row stays
-        // in the list.
-        await http.DeleteAsync($"/api/taxrates/{rate.Id}");
-        await LoadDataAsync();
+        try
+        {
+            using var http = HttpClientFactory.CreateClient("LocalApi");
+            // The row is removed only by the reload that follows, so if the DELETE fails the row
+            // stays in the list.
+            await http.DeleteAsync($"/api/taxrates/{rate.Id}");
+            await LoadDataAsync();
+        }
+        catch (Exception ex)
+        {
+            NotificationService.Notify(NotificationSeverity.Error, "Error", $"Failed to delete tax rate: {ex.Message}");
+        }
     }
 
     /// <summary>

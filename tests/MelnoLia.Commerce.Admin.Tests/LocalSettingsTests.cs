@@ -1,11 +1,15 @@
 using Microsoft.AspNetCore.Components.Forms;
+using Microsoft.Extensions.DependencyInjection;
 using MelnoLia.Commerce.Admin.Pages;
+using Radzen;
 
 namespace MelnoLia.Commerce.Admin.Tests;
 
 public class LocalSettingsTests : CommerceTestBase
 {
     private const string AccountId = "a1";
+
+    private IEnumerable<string> Notes => Services.GetRequiredService<NotificationService>().Messages.Select(m => m.Detail);
 
     private void SeedAccount(params BankTransaction[] transactions) => Seed(s =>
     {
@@ -86,15 +90,33 @@ public class LocalSettingsTests : CommerceTestBase
     }
 
     [Fact]
+    public void Reconciliation_MatchRefusedByServer_KeepsTheDialogAndSaysSo()
+    {
+        SeedAccount(Unmatched("t1", "BACS A WALKER", 118.98m));
+        var cut = Render<BankReconciliation>();
+        cut.WaitForAssertion(() => Assert.Single(cut.FindAll("tbody tr")));
+        cut.Find("tbody tr button").Click();
+        cut.WaitForElement(".dialog input");
+        cut.Find(".dialog input").Change("ORD-1001");
+        Seed(s => s.BankTransactions.Clear());
+
+        cut.Find(".dialog-footer .btn-primary").Click();
+
+        cut.WaitForAssertion(() => Assert.Contains(Notes, n => n.StartsWith("Failed to match transaction")));
+        Assert.Contains("Match Transaction", cut.Markup);
+    }
+
+    [Fact]
     public void ImportPreview_BadAmountShowsZero_ShortRowsSkipped_NoAccountKeepsImportDisabled()
     {
         var cut = Render<BankReconciliation>();
         cut.WaitForAssertion(() => Assert.Contains("No transactions found", cut.Markup));
 
-        OpenImport(cut, "Date,Description,Amount\r\n01/12/2026,Refund,abc\r\n02/12/2026,No amount\r\n03/12/2026,Sale,12.50\r\n");
+        OpenImport(cut, "Date,Description,Amount\r\n01/12/2026,Refund,abc\r\n02/12/2026,No amount\r\n03/12/2026,Sale,12.50\r\n04/12/2026,\"Refund, order 12\",7.25\r\n");
 
-        cut.WaitForAssertion(() => Assert.Contains("2 transactions found", cut.Markup));
-        Assert.Equal(new[] { "£0.00", "£12.50" }, cut.FindAll(".preview-table tbody tr td:nth-child(3)").Select(e => e.TextContent));
+        cut.WaitForAssertion(() => Assert.Contains("3 transactions found", cut.Markup));
+        Assert.Equal(new[] { "£0.00", "£12.50", "£7.25" }, cut.FindAll(".preview-table tbody tr td:nth-child(3)").Select(e => e.TextContent));
+        Assert.Equal("Refund, order 12", cut.Find(".preview-table tbody tr:last-child td:nth-child(2)").TextContent);
         Assert.True(cut.Find(".dialog-footer .btn-primary").HasAttribute("disabled"));
     }
 
@@ -128,6 +150,23 @@ public class LocalSettingsTests : CommerceTestBase
     }
 
     [Fact]
+    public void TaxRates_SaveRefusedByServer_KeepsTheDialogAndEdits()
+    {
+        Seed(s => s.TaxRates.Add(new TaxRate { Id = "r1", Name = "Zero", Code = "VAT_ZERO", IsEnabled = true }));
+        var cut = Render<TaxRateManagement>();
+        cut.WaitForAssertion(() => Assert.Single(cut.FindAll("tbody tr")));
+        cut.Find("tbody tr .btn-icon").Click();
+        cut.WaitForElement(".dialog input");
+        cut.FindAll(".dialog input")[0].Change("Zero rated");
+        Seed(s => s.TaxRates.Clear());
+
+        cut.Find(".dialog-footer .btn-primary").Click();
+
+        cut.WaitForAssertion(() => Assert.Contains(Notes, n => n.StartsWith("Failed to save tax rate")));
+        Assert.Equal("Zero rated", cut.Find(".dialog input").GetAttribute("value"));
+    }
+
+    [Fact]
     public void StoreSettings_SavedFieldsComeBackOnReload()
     {
         var cut = Render<StoreSettingsPage>();
@@ -144,5 +183,22 @@ public class LocalSettingsTests : CommerceTestBase
         again.WaitForAssertion(() => Assert.Equal("Melno Goods", again.Find("input[type=text]").GetAttribute("value")));
         Assert.Equal("shop@example.com", again.Find("input[type=email]").GetAttribute("value"));
         Assert.Equal((3, true, "ORD"), (Store.Settings.LowStockThreshold, Store.Settings.AllowBackorders, Store.Settings.OrderPrefix));
+    }
+
+    [Fact]
+    public void StoreSettings_LoadAndSaveFailuresAreShown_AndFailedLoadCannotBeSaved()
+    {
+        var loaded = Render<StoreSettingsPage>();
+        loaded.WaitForAssertion(() => Assert.Contains("Save Settings", loaded.Markup));
+        Server.Dispose();
+
+        var failed = Render<StoreSettingsPage>();
+        failed.WaitForAssertion(() => Assert.Contains("Save Settings", failed.Markup));
+        Assert.True(failed.Find(".page-actions .btn-primary").HasAttribute("disabled"));
+        loaded.Find(".page-actions .btn-primary").Click();
+
+        loaded.WaitForAssertion(() => Assert.Contains(Notes, n => n.StartsWith("Failed to save settings")));
+        Assert.Contains(Notes, n => n.StartsWith("Failed to load settings"));
+        Assert.DoesNotContain("Settings saved successfully!", loaded.Markup);
     }
 }

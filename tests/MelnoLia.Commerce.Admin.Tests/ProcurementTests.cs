@@ -128,6 +128,29 @@ public class ProcurementTests : CommerceTestBase
     }
 
     [Fact]
+    public async Task Receiving_RefusedByServer_KeepsTheServersQuantitiesAndTheDialog()
+    {
+        Seed(s => s.PurchaseOrders.Add(new PurchaseOrderRecord
+        {
+            Id = "po1", OrderNumber = "PO-0001", SupplierName = "Acme Tools", Status = "ordered", ItemCount = 1,
+            Items = { new PurchaseOrderItem { Id = "i1", ProductName = "Lamp", QuantityOrdered = 10 } }
+        }));
+        var cut = Render<Procurement>();
+        cut.WaitForAssertion(() => Assert.DoesNotContain("Loading", cut.Markup));
+        await Click(cut, "Receiving");
+        await Click(cut, "Receive Items");
+        cut.FindAll(".dialog input[type=number]")[0].Change("4");
+        Seed(s => s.PurchaseOrders[0].Status = "received");
+
+        await cut.Find(".dialog-footer .btn-primary").ClickAsync(new());
+
+        Assert.Contains("Failed to record receipt", cut.Find(".error-banner").TextContent);
+        Assert.NotEmpty(cut.FindAll(".dialog"));
+        Assert.Contains("0 / 10", cut.Find(".receiving-items").TextContent);
+        Assert.Equal(0, Store.PurchaseOrders[0].Items[0].QuantityReceived);
+    }
+
+    [Fact]
     public async Task SupplierDialog_BlankCodeIsRefusedOnThePage_AndAServerRefusalShowsAMessage()
     {
         SeedSupplier("s1", "Acme Tools");

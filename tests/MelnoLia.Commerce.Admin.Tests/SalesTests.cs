@@ -84,7 +84,13 @@ public class SalesTests : CommerceTestBase
         Assert.True(cut.Find(".dialog-footer .btn-primary").HasAttribute("disabled"));
 
         Field(cut, "Postal Code *").Change("LS1 1AA");
-        cut.Find(".dialog-footer .btn-primary").Click();
+        // The server waits on its lock, so the second click comes while the first is creating.
+        lock (Store.Sync)
+        {
+            var create = cut.Find(".dialog-footer .btn-primary");
+            create.Click();
+            create.Click();
+        }
 
         cut.WaitForAssertion(() => Assert.Contains("ORD-1001", cut.Markup));
         Assert.Contains("£30.79", cut.Markup);

@@ -2,6 +2,7 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.Extensions.DependencyInjection;
 using MelnoLia.Commerce.Admin.Components;
 using MelnoLia.Commerce.Admin.Pages;
+using Radzen;
 
 namespace MelnoLia.Commerce.Admin.Tests;
 
@@ -40,6 +41,19 @@ public class ShellTests : CommerceTestBase
 
         cut.WaitForAssertion(() => Assert.Contains("All payments matched", cut.Markup));
         Assert.DoesNotContain("BACS D PRICE", cut.Markup);
+    }
+
+    [Fact]
+    public void Dashboard_WithTheLocalApiDown_ShowsNoMadeUpFigures_AndSaysSo()
+    {
+        Server.Dispose();
+
+        var cut = Render<AdminDashboard>();
+
+        cut.WaitForAssertion(() => Assert.Contains("All payments matched", cut.Markup));
+        Assert.All(cut.FindAll(".card-value"), e => Assert.Matches(@"^\D?0$", e.TextContent));
+        Assert.Contains("No recent orders", cut.Markup);
+        Assert.Equal(4, Services.GetRequiredService<NotificationService>().Messages.Count(m => m.Detail.StartsWith("Failed to load")));
     }
 
     [Fact]
