@@ -113,7 +113,7 @@ public class MarketingTests : CommerceTestBase
 
         Render<DiscountEdit>(p => p.Add(x => x.Id, Guid.NewGuid()));
         WaitForNotice(notices, "Discount not found");
-        Assert.EndsWith("/commerce/admin/discounts", nav.Uri);
+        notices.WaitForAssertion(() => Assert.EndsWith("/commerce/admin/discounts", nav.Uri));
 
         nav.NavigateTo("/commerce/admin/discounts/00000000-0000-0000-0000-000000000000");
         var create = Render<DiscountEdit>(p => p.Add(x => x.Id, Guid.Empty));
