@@ -44,10 +44,10 @@ public class GiftCardCreateDialog : ComponentBase
             content.AddAttribute(7, "ChildContent", (RenderFragment)(field =>
             {
                 field.OpenComponent<RadzenNumeric<decimal>>(8);
-                // Min and Max are nullable decimals because that is the parameter type; a plain
-                // decimal here would not match at runtime.
-                field.AddComponentParameter(9, "Min", (decimal?)5);
-                field.AddComponentParameter(10, "Max", (decimal?)1000);
+                // Min and Max are decimals because that is the parameter type; a plain int here
+                // would not match at runtime.
+                field.AddComponentParameter(9, "Min", 5m);
+                field.AddComponentParameter(10, "Max", 1000m);
                 field.AddComponentParameter(11, "Step", "5");
                 field.AddComponentParameter(12, "Placeholder", "Enter amount");
                 field.AddComponentParameter(13, "Style", "width: 100%;");
@@ -136,7 +136,7 @@ public class GiftCardCreateDialog : ComponentBase
                 field.AddComponentParameter(68, "DateFormat", "dd/MM/yyyy");
                 // Evaluated on every render from the local clock of wherever the component runs,
                 // so the earliest allowed date moves forward after midnight.
-                field.AddComponentParameter(69, "Min", (DateTime?)DateTime.Today);
+                field.AddComponentParameter(69, "Min", DateTime.Today);
                 field.AddComponentParameter(70, "Placeholder", "Optional - when to send email");
                 field.AddComponentParameter(71, "Style", "width: 100%;");
                 // DeliveryDate stays null unless a date is picked, and it is not compared with the
@@ -158,7 +158,7 @@ public class GiftCardCreateDialog : ComponentBase
                 field.AddComponentParameter(81, "DateFormat", "dd/MM/yyyy");
                 // Expiry must be at least tomorrow. Leaving it empty keeps ExpiresAt null in the
                 // request.
-                field.AddComponentParameter(82, "Min", (DateTime?)DateTime.Today.AddDays(1));
+                field.AddComponentParameter(82, "Min", DateTime.Today.AddDays(1));
                 field.AddComponentParameter(83, "Placeholder", "Default: 24 months from now");
                 field.AddComponentParameter(84, "Style", "width: 100%;");
                 field.AddComponentParameter(85, "Value", request.ExpiresAt);

@@ -123,7 +123,7 @@ public class GiftCardDetailDialog : ComponentBase
         builder.AddAttribute(62, "ChildContent", (RenderFragment)(row =>
         {
             row.OpenComponent<RadzenColumn>(63);
-            row.AddAttribute(64, "Size", (int?)6);
+            row.AddAttribute(64, "Size", 6);
             row.AddAttribute(65, "ChildContent", (RenderFragment)(column =>
             {
                 column.OpenComponent<RadzenCard>(66);
@@ -138,7 +138,7 @@ public class GiftCardDetailDialog : ComponentBase
             row.CloseComponent();
 
             row.OpenComponent<RadzenColumn>(80);
-            row.AddAttribute(81, "Size", (int?)6);
+            row.AddAttribute(81, "Size", 6);
             row.AddAttribute(82, "ChildContent", (RenderFragment)(column =>
             {
                 column.OpenComponent<RadzenCard>(83);

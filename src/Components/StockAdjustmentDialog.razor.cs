@@ -80,9 +80,9 @@ namespace MelnoLia.Commerce.Admin.Components
         private void RenderQuantityInput(RenderTreeBuilder builder)
         {
             builder.OpenComponent<RadzenNumeric<int>>(0);
-            // Min is passed as decimal? because that is the parameter type RadzenNumeric expects,
+            // Min is passed as a decimal because that is the parameter type RadzenNumeric expects,
             // even though the value is an int.
-            builder.AddComponentParameter(1, "Min", (decimal?)1);
+            builder.AddComponentParameter(1, "Min", 1m);
             builder.AddComponentParameter(2, "Style", "width: 100%;");
             builder.AddComponentParameter(3, "Value", quantity);
             // Two-way binding is done by hand: ValueChanged writes the field, and ValueExpression

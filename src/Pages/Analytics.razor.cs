@@ -128,7 +128,7 @@ namespace MelnoLia.Commerce.Admin.Pages
                 {
                     AddText(card, 0, "Top Products", TextStyle.H5);
                     card.OpenComponent<RadzenDataGrid<TopProduct>>(1);
-                    card.AddAttribute(2, "Data", (IEnumerable<TopProduct>)topProducts);
+                    card.AddAttribute(2, "Data", topProducts);
                     card.AddAttribute(3, "Style", "margin-top: 1rem;");
                     card.AddAttribute(4, "Columns", (RenderFragment)(columns =>
                     {
@@ -153,7 +153,7 @@ namespace MelnoLia.Commerce.Admin.Pages
                 {
                     AddText(card, 0, "Recent Orders", TextStyle.H5);
                     card.OpenComponent<RadzenDataGrid<RecentOrder>>(1);
-                    card.AddAttribute(2, "Data", (IEnumerable<RecentOrder>)recentOrders);
+                    card.AddAttribute(2, "Data", recentOrders);
                     card.AddAttribute(3, "Style", "margin-top: 1rem;");
                     card.AddAttribute(4, "Columns", (RenderFragment)(columns =>
                     {
@@ -207,7 +207,7 @@ namespace MelnoLia.Commerce.Admin.Pages
         {
             builder.OpenRegion(sequence);
             builder.OpenComponent<RadzenColumn>(0);
-            builder.AddAttribute(1, "Size", (int?)3);
+            builder.AddAttribute(1, "Size", 3);
             builder.AddAttribute(2, "ChildContent", (RenderFragment)(column =>
             {
                 column.OpenComponent<RadzenCard>(0);
@@ -228,7 +228,7 @@ namespace MelnoLia.Commerce.Admin.Pages
             builder.OpenRegion(sequence);
             builder.OpenComponent<RadzenColumn>(0);
             // Size 6 puts two overview cards side by side in a 12-unit row.
-            builder.AddAttribute(1, "Size", (int?)6);
+            builder.AddAttribute(1, "Size", 6);
             builder.AddAttribute(2, "ChildContent", (RenderFragment)(column =>
             {
                 column.OpenComponent<RadzenCard>(0);
@@ -248,14 +248,14 @@ namespace MelnoLia.Commerce.Admin.Pages
                             stack.AddAttribute(1, "ChildContent", (RenderFragment)(row =>
                             {
                                 row.OpenComponent<RadzenColumn>(0);
-                                row.AddAttribute(1, "Size", (int?)6);
+                                row.AddAttribute(1, "Size", 6);
                                 row.AddAttribute(2, "ChildContent", (RenderFragment)(cell => AddText(cell, 0, label)));
                                 row.CloseComponent();
 
                                 // Sequence numbers continue from the first column (3 to 6) so both
                                 // columns stay distinct siblings within the same fragment.
                                 row.OpenComponent<RadzenColumn>(3);
-                                row.AddAttribute(4, "Size", (int?)6);
+                                row.AddAttribute(4, "Size", 6);
                                 row.AddAttribute(5, "Style", "text-align: right;");
                                 row.AddAttribute(6, "ChildContent", (RenderFragment)(cell => AddText(cell, 0, value, TextStyle.H6)));
                                 row.CloseComponent();
@@ -275,7 +275,7 @@ namespace MelnoLia.Commerce.Admin.Pages
         {
             builder.OpenRegion(sequence);
             builder.OpenComponent<RadzenColumn>(0);
-            builder.AddAttribute(1, "Size", (int?)4);
+            builder.AddAttribute(1, "Size", 4);
             builder.AddAttribute(2, "ChildContent", (RenderFragment)(column =>
             {
                 column.OpenComponent<RadzenCard>(0);

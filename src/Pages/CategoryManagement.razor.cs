@@ -60,7 +60,7 @@ public class CategoryManagement : ComponentBase
         builder.AddAttribute(3, "ChildContent", (RenderFragment)(row =>
         {
             row.OpenComponent<RadzenColumn>(4);
-            row.AddComponentParameter(5, "Size", (int?)6);
+            row.AddComponentParameter(5, "Size", 6);
             row.AddAttribute(6, "ChildContent", (RenderFragment)(column =>
             {
                 column.OpenComponent<RadzenText>(7);
@@ -72,7 +72,7 @@ public class CategoryManagement : ComponentBase
             row.CloseComponent();
 
             row.OpenComponent<RadzenColumn>(11);
-            row.AddComponentParameter(12, "Size", (int?)6);
+            row.AddComponentParameter(12, "Size", 6);
             row.AddComponentParameter(13, "Style", "text-align: right;");
             row.AddAttribute(14, "ChildContent", (RenderFragment)(column =>
             {
@@ -105,7 +105,7 @@ public class CategoryManagement : ComponentBase
         }
 
         builder.OpenComponent<RadzenDataGrid<Category>>(6);
-        builder.AddComponentParameter(7, "Data", (IEnumerable<Category>?)categories);
+        builder.AddComponentParameter(7, "Data", categories);
         builder.AddComponentParameter(8, "AllowFiltering", true);
         builder.AddComponentParameter(9, "AllowPaging", true);
         builder.AddComponentParameter(10, "AllowSorting", true);

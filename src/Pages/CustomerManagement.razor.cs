@@ -68,9 +68,7 @@ public class CustomerManagement : ComponentBase
         }
 
         card.OpenComponent<RadzenDataGrid<Customer>>(6);
-        // The cast makes the parameter value match the grid's IEnumerable<Customer> Data type.
-        // Without it, the value would be passed as List<Customer>?.
-        card.AddComponentParameter(7, "Data", (IEnumerable<Customer>?)customers);
+        card.AddComponentParameter(7, "Data", customers);
         card.AddComponentParameter(8, "AllowFiltering", true);
         card.AddComponentParameter(9, "AllowPaging", true);
         card.AddComponentParameter(10, "AllowSorting", true);

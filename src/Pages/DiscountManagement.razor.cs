@@ -56,7 +56,7 @@ public class DiscountManagement : ComponentBase
     private void RenderHeader(RenderTreeBuilder builder)
     {
         builder.OpenComponent<RadzenColumn>(20);
-        builder.AddComponentParameter(21, "Size", (int?)6);
+        builder.AddComponentParameter(21, "Size", 6);
         builder.AddAttribute(22, "ChildContent", new RenderFragment(column =>
         {
             column.OpenComponent<RadzenText>(23);
@@ -67,7 +67,7 @@ public class DiscountManagement : ComponentBase
         builder.CloseComponent();
 
         builder.OpenComponent<RadzenColumn>(27);
-        builder.AddComponentParameter(28, "Size", (int?)6);
+        builder.AddComponentParameter(28, "Size", 6);
         builder.AddComponentParameter(29, "Style", "text-align: right;");
         builder.AddAttribute(30, "ChildContent", new RenderFragment(column =>
         {
@@ -95,7 +95,7 @@ public class DiscountManagement : ComponentBase
         }
 
         builder.OpenComponent<RadzenDataGrid<DiscountCode>>(46);
-        builder.AddComponentParameter(47, "Data", (IEnumerable<DiscountCode>)discounts);
+        builder.AddComponentParameter(47, "Data", discounts);
         builder.AddComponentParameter(48, "AllowFiltering", true);
         builder.AddComponentParameter(49, "AllowPaging", true);
         builder.AddComponentParameter(50, "AllowSorting", true);

@@ -288,7 +288,7 @@ public class EmailCampaignManagement : ComponentBase
         builder.OpenComponent<RadzenDataGrid<EmailCampaign>>(30);
         // The grid is given the campaigns list directly. LoadCampaigns replaces the list rather
         // than changing it, so each reload hands the grid a new instance.
-        builder.AddComponentParameter(31, "Data", (IEnumerable<EmailCampaign>)campaigns);
+        builder.AddComponentParameter(31, "Data", campaigns);
         builder.AddComponentParameter(32, "AllowFiltering", false);
         builder.AddComponentParameter(33, "AllowSorting", true);
         builder.AddComponentParameter(34, "AllowPaging", true);

@@ -29,16 +29,16 @@ public class GiftCardManagement : ComponentBase
     private GiftCardStats? stats;
 
     /// <summary>
-    /// Each Value is cast to string? so that "All" can carry null and every entry binds to the
+    /// The "All" Value is cast to string? so that it can carry null, and every entry binds to the
     /// string-typed dropdown.
     /// </summary>
     private List<object> statusOptions = new()
     {
         new { Text = "All", Value = (string?)null },
-        new { Text = "Active", Value = (string?)"active" },
-        new { Text = "Inactive", Value = (string?)"inactive" },
-        new { Text = "Expired", Value = (string?)"expired" },
-        new { Text = "Fully Redeemed", Value = (string?)"redeemed" }
+        new { Text = "Active", Value = "active" },
+        new { Text = "Inactive", Value = "inactive" },
+        new { Text = "Expired", Value = "expired" },
+        new { Text = "Fully Redeemed", Value = "redeemed" }
     };
     private string? filterStatus;
 
@@ -302,7 +302,7 @@ public class GiftCardManagement : ComponentBase
         builder.OpenComponent<RadzenDataGrid<GiftCard>>(0);
         // The grid is given the already-filtered list. Its own filtering is turned off, so the
         // search box and status dropdown are the only filters.
-        builder.AddAttribute(1, "Data", (IEnumerable<GiftCard>)filteredCards);
+        builder.AddAttribute(1, "Data", filteredCards);
         builder.AddAttribute(2, "AllowFiltering", false);
         builder.AddAttribute(3, "AllowSorting", true);
         builder.AddAttribute(4, "AllowPaging", true);

@@ -379,7 +379,7 @@ public class LoyaltyManagement : ComponentBase
                             // A Min of 0 stops negative bounds from being typed. No check ties the
                             // minimum to the maximum, so min > max is passed through to the API as
                             // entered.
-                            f.AddComponentParameter(3, "Min", (decimal?)0m);
+                            f.AddComponentParameter(3, "Min", 0m);
                             f.AddComponentParameter(4, "Value", filterMinPoints);
                             f.AddComponentParameter(5, "ValueChanged", EventCallback.Factory.Create<int?>(this, v => filterMinPoints = v));
                             f.AddComponentParameter(6, "ValueExpression", (Expression<Func<int?>>)(() => filterMinPoints));
@@ -395,7 +395,7 @@ public class LoyaltyManagement : ComponentBase
                             f.OpenComponent<RadzenNumeric<int?>>(0);
                             f.AddComponentParameter(1, "Placeholder", "Max points");
                             f.AddComponentParameter(2, "Style", "width: 100%;");
-                            f.AddComponentParameter(3, "Min", (decimal?)0m);
+                            f.AddComponentParameter(3, "Min", 0m);
                             f.AddComponentParameter(4, "Value", filterMaxPoints);
                             f.AddComponentParameter(5, "ValueChanged", EventCallback.Factory.Create<int?>(this, v => filterMaxPoints = v));
                             f.AddComponentParameter(6, "ValueExpression", (Expression<Func<int?>>)(() => filterMaxPoints));
@@ -938,7 +938,7 @@ public class LoyaltyManagement : ComponentBase
                     c.OpenComponent<RadzenNumeric<int>>(0);
                     // Min 1 limits what the input accepts. The check after the dialog still
                     // rejects 0, because 0 is the starting value when nothing is typed.
-                    c.AddComponentParameter(1, "Min", (decimal?)1m);
+                    c.AddComponentParameter(1, "Min", 1m);
                     c.AddComponentParameter(2, "Style", "width: 100%;");
                     c.AddComponentParameter(3, "Value", points);
                     c.AddComponentParameter(4, "ValueChanged", EventCallback.Factory.Create<int>(this, v => points = v));

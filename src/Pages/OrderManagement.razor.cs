@@ -115,7 +115,7 @@ namespace MelnoLia.Commerce.Admin.Pages
         private void BuildHeaderRow(RenderTreeBuilder row)
         {
             row.OpenComponent<RadzenColumn>(13);
-            row.AddComponentParameter(14, "Size", (int?)6);
+            row.AddComponentParameter(14, "Size", 6);
             row.AddAttribute(15, "ChildContent", (RenderFragment)(column =>
             {
                 column.OpenComponent<RadzenText>(16);
@@ -126,7 +126,7 @@ namespace MelnoLia.Commerce.Admin.Pages
             row.CloseComponent();
 
             row.OpenComponent<RadzenColumn>(21);
-            row.AddComponentParameter(22, "Size", (int?)6);
+            row.AddComponentParameter(22, "Size", 6);
             row.AddComponentParameter(23, "Style", "text-align: right;");
             row.AddAttribute(24, "ChildContent", (RenderFragment)(column =>
             {
@@ -174,7 +174,7 @@ namespace MelnoLia.Commerce.Admin.Pages
             // Paging, sorting and filtering run on the in-memory list that LoadOrders fetched, 15
             // rows per page.
             card.OpenComponent<RadzenDataGrid<Order>>(51);
-            card.AddComponentParameter(52, "Data", (IEnumerable<Order>?)orders);
+            card.AddComponentParameter(52, "Data", orders);
             card.AddComponentParameter(53, "AllowFiltering", true);
             card.AddComponentParameter(54, "AllowPaging", true);
             card.AddComponentParameter(55, "AllowSorting", true);

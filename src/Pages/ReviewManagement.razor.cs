@@ -66,7 +66,7 @@ public class ReviewManagement : ComponentBase
     private void BuildHeader(RenderTreeBuilder builder)
     {
         builder.OpenComponent<RadzenColumn>(0);
-        builder.AddComponentParameter(1, "Size", (int?)6);
+        builder.AddComponentParameter(1, "Size", 6);
         builder.AddAttribute(2, "ChildContent", (RenderFragment)(column =>
         {
             column.OpenComponent<RadzenText>(3);
@@ -78,7 +78,7 @@ public class ReviewManagement : ComponentBase
         builder.CloseComponent();
         
         builder.OpenComponent<RadzenColumn>(7);
-        builder.AddComponentParameter(8, "Size", (int?)6);
+        builder.AddComponentParameter(8, "Size", 6);
         builder.AddComponentParameter(9, "Style", "text-align: right;");
         builder.AddAttribute(10, "ChildContent", (RenderFragment)(column =>
         {

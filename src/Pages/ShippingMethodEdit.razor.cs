@@ -198,8 +198,7 @@ public class ShippingMethodEdit : ComponentBase
     private static RenderFragment Column(int size, RenderFragment content, string? style = null) => builder =>
     {
         builder.OpenComponent<RadzenColumn>(0);
-        // Cast to int? so the attribute value matches RadzenColumn's nullable Size parameter.
-        builder.AddAttribute(1, "Size", (int?)size);
+        builder.AddAttribute(1, "Size", size);
         // Style is added only when given, so columns without one keep the component's default.
         if (style != null)
         {
