@@ -86,8 +86,8 @@ public partial class WishlistManagement
                     detailedWishlists.Add(detailed);
                 }
             }
-            // Reassigned only after every fetch succeeds; if one throws, the summary lists from
-            // line 73 stay shown.
+            // Reassigned only after every fetch succeeds; if one throws, the summary lists fetched
+            // above stay shown.
             wishlists = detailedWishlists;
         }
         catch (Exception)

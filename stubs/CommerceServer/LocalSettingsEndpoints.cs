@@ -1,5 +1,4 @@
 // Stand-in for the host's local API ("LocalApi"): bank reconciliation, tax rates and store settings.
-// These are the host's local API ("LocalApi") calls: bank reconciliation, tax rates and store settings.
 using System.Globalization;
 
 namespace CommerceServer;
