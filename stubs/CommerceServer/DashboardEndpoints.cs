@@ -14,7 +14,7 @@ public static class DashboardEndpoints
             {
                 var (today, week, month) = Periods(DateTime.UtcNow);
                 var sold = store.SoldOrders.ToList();
-                var summary = new AnalyticsSummary
+                return Results.Ok(new AnalyticsSummary
                 {
                     TotalRevenue = sold.Sum(o => o.Total),
                     RevenueToday = sold.Where(o => o.CreatedAt >= today).Sum(o => o.Total),
@@ -39,8 +39,7 @@ public static class DashboardEndpoints
                     RecentOrders = store.Orders.OrderByDescending(o => o.CreatedAt).Take(10)
                         .Select(o => new RecentOrder { OrderNumber = o.OrderNumber, CustomerName = o.CustomerName, Total = o.Total, CreatedAt = o.CreatedAt, Status = o.Status })
                         .ToList()
-                };
-                return Results.Ok(summary);
+                });
             }
         });
 

@@ -129,7 +129,7 @@ public class CatalogTests : CommerceTestBase
     [Fact]
     public void CategoryList_FailedDelete_KeepsRowAndSaysSo()
     {
-        var books = AddCategory("Books");
+        AddCategory("Books");
         var dialogs = Render<RadzenDialog>();
         var notes = Render<RadzenNotification>();
         var cut = Render<CategoryManagement>();
